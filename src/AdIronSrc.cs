@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AdIronSrc : AdBase {
+
+    public override string ToString()
+    {
+        return "ironsrc";
+    }
+}

@@ -1,0 +1,8 @@
+using Beebyte.Obfuscator;
+using UnityEngine;
+
+[Skip]
+public class UIPaintImagePool : MonoBehaviour
+{
+
+}

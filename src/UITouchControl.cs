@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UITouchControl : MonoBehaviour
+{
+	public GameObject mTouchControlObject { get; set; }
+}
