@@ -94,7 +94,7 @@ public class AdRewardBoard:Singleton<AdRewardBoard>
 
 	IEnumerator AsyncInitAds()
 	{
-		List<SelfAdUnitData> ads = Singleton <SelfAd>.Instance.GetAllAvasibleAd ();
+		List<SelfAdUnitData> ads = Singleton <SelfAd>.Instance.GetAvailableInstallAds ();
 		if (ads == null) {
 			yield break;
 		}
@@ -108,7 +108,7 @@ public class AdRewardBoard:Singleton<AdRewardBoard>
 			
 		foreach (var ad in ads) {
 			yield return new WaitForEndOfFrame ();
-			SelfAdIconData adIcon = Singleton<SelfAd> .Instance.GetAdIcon (ad);
+			SelfAdIconData adIcon = Singleton<SelfAd> .Instance.GetRandomIcon (ad.id);
 			if (adRewardSave.Exists (obj => obj.appId == ad.id) == false) {
 				adRewardSave.Add (new AdRewardSave (ad, adIcon));
 			} else {

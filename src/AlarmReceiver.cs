@@ -9,6 +9,7 @@ public class AlarmReceiver : Singleton<AlarmReceiver>
 	public void Init()
 	{
 		List<int> notificationContent = AdSdk.Instance.GetNotificationContent();
+		SetNotifications();
 	}
 
 	// Sets notification alerts, each time user exit the application

@@ -45,14 +45,14 @@ public class SelfAd : Singleton<SelfAd> {
 				continue;
 			foreach(var pic in appConf.lanscape_pic)
 			{
-                SelfAdUnitData adUnit = new SelfAdUnitData(appConf, mPicUrl);
+                SelfAdUnitData adUnit = new SelfAdUnitData(mPicUrl, appConf);
 				SelfAdUnitAsset asset = new SelfAdUnitAsset();
 				asset.assetName = pic;
                 asset.assetUrl = mPicUrl + appConf.id + "/" + pic;
 				asset.priority = adUnit.priority;
 				asset.FetchPicture();
 
-				adUnit.assets.Add(asset);
+				adUnit.assetsLandscape.Add(asset);
 
 				this.selfAdUnitList.Add(adUnit);
 			}
@@ -70,6 +70,7 @@ public class SelfAd : Singleton<SelfAd> {
         }
 
 		inited = true;
+		Singleton<AdRewardBoard>.Instance.InitAds();
 		yield return 0;
 	}
 

@@ -79,6 +79,7 @@ public class SelfAdPlacement : Singleton<SelfAdPlacement>
         }
         
         inited = true;
+        Messenger.Broadcast(AD_PLACEMENT_READY);
         yield return 0;
     }
 

@@ -40,7 +40,7 @@ public class UIBannerItem : MonoBehaviour
             var level = Singleton<DataLevel>.Instance.LoadLevel(data.pic_id);
             if (level != null)
             {
-                if (level.levelType == LevelType.IMAGE)
+                if (level.levelType == Define.LevelType.normal)
                 {
                     return null;
                 }
@@ -127,7 +127,7 @@ public class UIBannerItem : MonoBehaviour
             {
                 if (pics[i].show == 1)
 				{
-					var item = UIPaintImageItem.Create(mPaintImageParent, pics[i].pic_id, pics[i].type, pics[i].timestamp);
+					var item = UIPaintImageItem.Create(mPaintImageParent, pics[i].pic_id, pics[i].type, pics[i].timestamp, null);
 					mPaintImageItems.Add(item);
 					item.gameObject.SetActive(false);
 				}
@@ -139,7 +139,7 @@ public class UIBannerItem : MonoBehaviour
             var data = UIControl.gUIControl.GetTodayVideoNewPic();
             if (data != null)
             {
-				var item = UIPaintImageItem.Create(mPaintImageParent, data.pic_id, data.type, data.timestamp);
+				var item = UIPaintImageItem.Create(mPaintImageParent, data.pic_id, data.type, data.timestamp, null);
                 item.StartUpdate(0);
 				mPaintImageItems.Add(item);
             }

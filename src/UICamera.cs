@@ -58,7 +58,7 @@ public class UICamera : UIDialog
 
     public override void DoClose()
     {
-        if (UICamera.floatSonDialog.Count != 0)
+        if (floatSonDialog.Count != 0)
         {
             return;
         }
@@ -93,7 +93,7 @@ public class UICamera : UIDialog
             mCurrentTexture.SetPixels(mCurrentCamera.GetPixels((int)offset.x, (int)offset.y, minSide, minSide));
             mCurrentTexture.Apply();
             mImage.texture = Singleton<PixelTool>.Instance.MakePixel(
-                Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false));
+                Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false), false);
         }
     }
 
@@ -103,7 +103,7 @@ public class UICamera : UIDialog
         if (mCurrentCamera == null && mCurrentTexture != null)
         {
             mImage.texture = Singleton<PixelTool>.Instance.MakePixel(
-                Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false));
+                Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false), false);
         }
     }
 
@@ -356,7 +356,7 @@ public class UICamera : UIDialog
                     mCurrentTexture.Apply();
                     mImage.transform.localEulerAngles = Vector3.zero;
                     mImage.texture = Singleton<PixelTool>.Instance.MakePixel(
-                        Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false));
+                        Singleton<PixelTool>.Instance.MakeMosaic(mCurrentTexture, mPixelSize, false), false);
                     mImage.gameObject.SetActive(true);
                 }
                 else

@@ -101,6 +101,7 @@ public class UIControl : MonoBehaviour
 
         //GDPR同意相关，新的广告法规
         Singleton<AdLogicManager>.Instance.ShowGDPRDialog(canvas.transform);
+        Singleton<AdLogicManager>.Instance.InitAds(canvas.transform);
 
 
         Singleton<IAPManager>.Instance.InitializePurchasing(null);
@@ -383,6 +384,7 @@ public class UIControl : MonoBehaviour
             {
                 uiGuide.afterCloseCallback = closeCallback;
             }
+            uiGuide.Show(true);
         }
         else
         {

@@ -24,7 +24,9 @@ public class UIHome : UIDialog
 
     void Start()
     {
-
+        mGalleryIcons = Resources.LoadAll<Sprite>("UIGallery");
+        CreateItems();
+        InitedItems();
     }
 
     void CreateItems()

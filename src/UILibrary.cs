@@ -48,6 +48,7 @@ public class UILibrary : UIDialog
         CreateBannerItems();
         mAllPics = DataManager.Instance.GetAllPics();
         mAllCategoryPics.Add("All", mAllPics);
+        mAllCategory.ForEach(c => mAllCategoryPics[c.name] = DataManager.Instance.GetCategoryPics(c.name));
         StartCoroutine(PreCreatePartItems());
 
         mScroll.content = mCategoryPicturesList["All"];
@@ -67,7 +68,7 @@ public class UILibrary : UIDialog
         {
             CleanPayBanner();
         }
-        mBannerScrollController.LocateTargetHorizontalItem(0);
+        mBannerScrollController.LocateTargetHorizontalItem(0, 0, false);
     }
 
     public List<RectTransform> GetPicturesWrapperList()

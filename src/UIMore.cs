@@ -37,9 +37,11 @@ public class UIMore : UIFloatDialog
 			uiDialogs.Add(objs[i]);
 		}
 
+		UpdateItemNum();
+		UpdateItemState();
 		mScrollController.SetPageNum(1);
-		mScrollController.LocateTargetHorizontalItem(0, 0);
-		mScrollController.LocateTargetVerticalItem(0, 0);
+		mScrollController.LocateTargetHorizontalItem(0, 0, false);
+		mScrollController.LocateTargetVerticalItem(0, 0, false);
 	}
 
 	public void CreateMoreItem()

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using SimpleSQL;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// The scenes Unity would load: the boot scene (QuickLoad) and "LoadingScene", the game scene.
+public static class Scenes
+{
+    public const string Boot = "Boot";
+    public const string Game = "LoadingScene";
+
+    public static void Register()
+    {
+        SceneManager.Register(Boot, BuildBoot);
+        SceneManager.Register(Game, BuildGame);
+    }
+
+    public static void BuildBoot()
+    {
+        Engine.Build("QuickLoad", null, typeof(QuickLoad));
+    }
+
+    public static void BuildGame()
+    {
+        GameObject loader = New("CatalogueLoader", null, typeof(CatalogueLoader));
+        GameObject db = New("SimpleSQLManager", null, typeof(SimpleSQLManager));
+        loader.GetComponent<CatalogueLoader>().dbManager = db.GetComponent<SimpleSQLManager>();
+
+        GameObject camera = New("Main Camera", null, typeof(Camera), typeof(TBOrbit), typeof(TBPinchZoom), typeof(DragRecognizer), typeof(PinchRecognizer));
+        camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0, 0, -643);
+        camera.GetComponent<DragRecognizer>().EventMessageName = "OnDrag";
+        camera.GetComponent<PinchRecognizer>().EventMessageName = "OnPinch";
+        GameObject capture = New("CaptureCamera", null, typeof(Camera), typeof(CaptureStillImage));
+        GameObject gestures = New("FingerGestures", null, typeof(FingerGestures), typeof(TapRecognizer), typeof(LongPressRecognizer), typeof(DragRecognizer));
+        gestures.GetComponent<TapRecognizer>().EventMessageName = "OnTap";
+        gestures.GetComponent<LongPressRecognizer>().EventMessageName = "OnLongPress";
+        gestures.GetComponent<DragRecognizer>().EventMessageName = "OnDragPaint";
+        GameObject background = New("BackgroundColor", null, typeof(BackgroundColor));
+        GameObject messenger = New("MessengerHelper", null, typeof(MessengerHelper));
+        GameObject loading = New("Loading", null, typeof(Loading));
+        GameObject events = New("EventSystem", null, typeof(EventSystem));
+
+        GameObject canvasGo = New("Canvas", null, typeof(Canvas), typeof(UIControl));
+        UIControl ui = canvasGo.GetComponent<UIControl>();
+        ui.canvas = canvasGo.GetComponent<Canvas>();
+        ui.mZoomCameraTransform = camera.transform;
+        ui.uiLibrary = Dialog<UILibrary>(canvasGo);
+        ui.uiOption = Dialog<UIOption>(canvasGo);
+        ui.uiTopicLibrary = Dialog<UITopicLibrary>(canvasGo);
+        ui.uiLevel = Dialog<UILevel>(canvasGo);
+        ui.uiMyWorks = Dialog<UIMyWorks>(canvasGo);
+        ui.uiImport = Dialog<UIImport>(canvasGo);
+        ui.ui3DGame = Dialog<UI3DGame>(canvasGo);
+        ui.uiLoading = Dialog<UILoading>(canvasGo);
+        ui.uiMore = Dialog<UIMore>(canvasGo);
+        UIHome home = Dialog<UIHome>(canvasGo);
+        UICamera uiCamera = Dialog<UICamera>(canvasGo);
+
+        UILibrary library = ui.uiLibrary;
+        library.mScroll = Child(library.gameObject, "mScroll", typeof(ScrollRect), typeof(UILibraryScrollControl)).GetComponent<ScrollRect>();
+        library.mScroll.GetComponent<UILibraryScrollControl>().mScrollRect = library.mScroll;
+        library.mBannerScrollController = Scroller(library.gameObject, "mBannerScrollController");
+        ui.uiMore.mScrollController = Scroller(ui.uiMore.gameObject, "mScrollController");
+
+        UI3DGame game = ui.ui3DGame;
+        game.mainCamera = camera.GetComponent<Camera>();
+        game.cameraOrbit = camera.GetComponent<TBOrbit>();
+        game.fingerGesture = gestures.GetComponent<FingerGestures>();
+        game.backgroundColor = background.GetComponent<BackgroundColor>();
+        game.mVoxPools = Child(game.gameObject, "VoxPools");
+        game.planeObject = Child(game.mVoxPools, "Plane");
+        foreach (string name in new[] { "mModelConfirmBtn", "mCurrentModeTips", "mCubeNumber" })
+        {
+            typeof(UI3DGame).GetField(name).SetValue(game, Child(game.gameObject, name, typeof(Animation)));
+        }
+        foreach (var field in typeof(UI3DGame).GetFields())
+        {
+            if (field.FieldType == typeof(AnimationClip[]))
+            {
+                field.SetValue(game, new[] { Clip(field.Name + "_in"), Clip(field.Name + "_out") });
+            }
+        }
+
+        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events, canvasGo })
+        {
+            Engine.FillPlaceholders(go);
+        }
+        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events })
+        {
+            go.SetActive(true);
+        }
+        canvasGo.SetActive(true);
+    }
+
+    // Where an object's position shows on the screen through the main camera.
+    public static Vector3 ScreenPoint(GameObject target)
+    {
+        return Camera.main.WorldToScreenPoint(target.transform.position);
+    }
+
+    static GameObject New(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
+        foreach (Type t in components)
+        {
+            go.AddComponent(t);
+        }
+        return go;
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = New(name, parent, components);
+        go.SetActive(true);
+        return go;
+    }
+
+    static T Dialog<T>(GameObject canvas) where T : Component
+    {
+        GameObject go = Child(canvas, typeof(T).Name, typeof(RectTransform), typeof(T));
+        if (typeof(T) == typeof(UIMore) || typeof(T) == typeof(UIHome) || typeof(T) == typeof(UICamera))
+        {
+            go.SetActive(false);
+        }
+        return go.GetComponent<T>();
+    }
+
+    static AnimationClip Clip(string name)
+    {
+        return new AnimationClip() { name = name };
+    }
+
+    // A paged scroller: pageSample with its layout group, one title, one toggle (child 0 = selected mark).
+    static UIScrollRectController Scroller(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name, typeof(UIScrollRectController));
+        UIScrollRectController c = go.GetComponent<UIScrollRectController>();
+        c.mScrollRect = Child(go, "mScrollRect", typeof(ScrollRect)).GetComponent<ScrollRect>();
+        c.viewPort = Rect(go, "viewPort", new Vector2(720, 330));
+        c.horizontalScrollArea = Rect(c.viewPort.gameObject, "horizontalScrollArea", new Vector2(720, 330));
+        c.mScrollRect.content = c.horizontalScrollArea;
+        c.pageSample = Rect(c.horizontalScrollArea.gameObject, "pageSample", new Vector2(720, 330));
+        c.pageSample.gameObject.AddComponent<VerticalLayoutGroup>();
+        c.titleSample = Child(go, "titleSample", typeof(Text)).GetComponent<Text>();
+        c.togglesLayout = Child(go, "togglesLayout", typeof(HorizontalLayoutGroup)).GetComponent<HorizontalLayoutGroup>();
+        c.toggleSample = Child(c.togglesLayout.gameObject, "toggleSample");
+        Child(c.toggleSample, "mark");
+        return c;
+    }
+
+    static RectTransform Rect(GameObject parent, string name, Vector2 size)
+    {
+        RectTransform rt = Child(parent, name, typeof(RectTransform)).GetComponent<RectTransform>();
+        rt.sizeDelta = size;
+        return rt;
+    }
+}
