@@ -19,6 +19,10 @@ public static class Program
         }
         Scenes.Register();
         SceneManager.LoadScene(Scenes.Boot);
+        for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != Scenes.Game; i++)
+        {
+            Engine.Step();
+        }
         Engine.Step();
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -212,13 +216,18 @@ public static class Program
         foreach (UIDialog d in dialogs)
         {
             sb.Append("  [").Append(d.gameObject.name).Append("]\n");
-            List<string> pictures = new List<string>();
+            var pages = new List<KeyValuePair<Transform, List<string>>>();
             foreach (UIPaintImageItem item in d.GetComponentsInChildren<UIPaintImageItem>())
             {
-                if (item.GetComponentInParent<UIDialog>() == d)
+                if (item.GetComponentInParent<UIDialog>() != d)
                 {
-                    pictures.Add(item.mDataLevelName + Badges(item));
+                    continue;
                 }
+                if (pages.Count == 0 || pages[pages.Count - 1].Key != item.transform.parent)
+                {
+                    pages.Add(new KeyValuePair<Transform, List<string>>(item.transform.parent, new List<string>()));
+                }
+                pages[pages.Count - 1].Value.Add(item.mDataLevelName + Badges(item));
             }
             foreach (Text t in d.GetComponentsInChildren<Text>())
             {
@@ -227,9 +236,9 @@ public static class Program
                     sb.Append("    ").Append(t.text.Replace("\n", " ")).Append('\n');
                 }
             }
-            if (pictures.Count > 0)
+            foreach (var page in pages)
             {
-                sb.Append("    pictures: ").Append(string.Join(", ", pictures)).Append('\n');
+                sb.Append("    pictures: ").Append(string.Join(", ", page.Value)).Append('\n');
             }
         }
         return sb.ToString();

@@ -89,6 +89,13 @@ public static class Scenes
         {
             Engine.FillPlaceholders(go);
         }
+        // Popups UIControl creates from views when these are unset: the scene leaves them empty.
+        foreach (string name in new[] { "uiTimeOut", "uiRateBack", "uiUnlock", "UIReward", "UIAIColorGuide", "uiPaintGuide", "uiGuide" })
+        {
+            var field = typeof(UIControl).GetField(name);
+            UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(ui)).gameObject);
+            field.SetValue(ui, null);
+        }
         foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events })
         {
             go.SetActive(true);
@@ -108,6 +115,7 @@ public static class Scenes
         go.SetActive(false);
         if (parent != null)
         {
+            go.AddComponent(typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
         }
         foreach (Type t in components)
@@ -127,10 +135,7 @@ public static class Scenes
     static T Dialog<T>(GameObject canvas) where T : Component
     {
         GameObject go = Child(canvas, typeof(T).Name, typeof(RectTransform), typeof(T));
-        if (typeof(T) == typeof(UIMore) || typeof(T) == typeof(UIHome) || typeof(T) == typeof(UICamera))
-        {
-            go.SetActive(false);
-        }
+        go.SetActive(typeof(T) == typeof(UILoading));
         return go.GetComponent<T>();
     }
 

@@ -577,7 +577,12 @@ namespace UnityEngine
             }
             if (t.IsEnum)
                 return tok.Type == JTokenType.String ? Enum.Parse(t, (string)tok, true) : Enum.ToObject(t, tok.Value<long>());
-            if (typeof(Object).IsAssignableFrom(t) && tok.Type == JTokenType.String) return Resources.Load((string)tok, t);
+            if (typeof(Object).IsAssignableFrom(t) && tok.Type == JTokenType.String)
+            {
+                Object asset = Resources.Load((string)tok, t);
+                if (asset == null && (asset = Placeholders.BlankAsset(t, (string)tok)) != null) asset.name = (string)tok;
+                return asset;
+            }
             return tok.ToObject(t);
         }
     }
