@@ -32,6 +32,10 @@ public static class Program
                 break;
             }
         }
+        // The app quits: OnApplicationQuit, then PlayerPrefs reach the disk as Unity writes them on quit.
+        Application.Quit();
+        Engine.Step();
+        PlayerPrefs.Save();
         return 0;
     }
 
@@ -192,7 +196,7 @@ public static class Program
         }
         else
         {
-            GameObject other = Find(arg);
+            GameObject other = Engine.FindActive(arg) ?? SceneObject(arg) ?? Find(arg);
             value = other;
             if (other != null && type != null && typeof(Component).IsAssignableFrom(type))
             {
@@ -200,6 +204,24 @@ public static class Program
             }
         }
         go.SendMessage(method, value);
+    }
+
+    // A scene reference may point at an inactive object (e.g. a closed dialog): the first of that name under the Canvas.
+    static GameObject SceneObject(string name)
+    {
+        GameObject canvas = GameObject.Find("Canvas");
+        if (canvas == null)
+        {
+            return null;
+        }
+        foreach (Transform t in canvas.GetComponentsInChildren<Transform>(true))
+        {
+            if (t.name == name)
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
     }
 
     // The open dialogs, top first, each with the visible texts and pictures under it.

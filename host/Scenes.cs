@@ -43,6 +43,12 @@ public static class Scenes
         GameObject messenger = New("MessengerHelper", null, typeof(MessengerHelper));
         GameObject loading = New("Loading", null, typeof(Loading));
         GameObject events = New("EventSystem", null, typeof(EventSystem));
+        // The sound player Singleton<Speaker> finds in the scene (its AudioSource and clips are inspector fields).
+        GameObject speaker = New("Speaker", null, typeof(AudioSource), typeof(Speaker));
+        speaker.GetComponent<Speaker>().mSound = speaker.GetComponent<AudioSource>();
+        // The scene's SelfAdPlacement: the native card's banner page set in the inspector, so the library waits for AD_PLACEMENT_READY.
+        GameObject placement = New("SelfAdPlacement", null, typeof(SelfAdPlacement));
+        placement.GetComponent<SelfAdPlacement>().cardIndex = 1;
 
         GameObject canvasGo = New("Canvas", null, typeof(Canvas), typeof(UIControl));
         UIControl ui = canvasGo.GetComponent<UIControl>();
@@ -65,6 +71,12 @@ public static class Scenes
         library.mScroll.GetComponent<UILibraryScrollControl>().mScrollRect = library.mScroll;
         library.mBannerScrollController = Scroller(library.gameObject, "mBannerScrollController");
         ui.uiMore.mScrollController = Scroller(ui.uiMore.gameObject, "mScrollController");
+        // The More-games list: a full-height view of 200-high rows (the controller shows the rows that fit).
+        ui.uiMore.mScrollController.verticalItemHeight = 200;
+        ui.uiMore.mScrollController.viewPort.sizeDelta = new Vector2(720, 1280);
+        // The library's gift icons: a self-ad icon, and one that opens the More-games list.
+        Gift(library.gameObject, "GiftIcon", false);
+        Gift(library.gameObject, "MoreIcon", true);
 
         UI3DGame game = ui.ui3DGame;
         game.mainCamera = camera.GetComponent<Camera>();
@@ -73,6 +85,9 @@ public static class Scenes
         game.backgroundColor = background.GetComponent<BackgroundColor>();
         game.mVoxPools = Child(game.gameObject, "VoxPools");
         game.planeObject = Child(game.mVoxPools, "Plane");
+        // The hint's unpainted-voxel marker: a renderer with its material (ShowHintTip sets its _Number).
+        game.mUnPaintVox = Child(game.gameObject, "mUnPaintVox", typeof(MeshRenderer));
+        game.mUnPaintVox.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("self/MixTexture"));
         foreach (string name in new[] { "mModelConfirmBtn", "mCurrentModeTips", "mCubeNumber" })
         {
             typeof(UI3DGame).GetField(name).SetValue(game, Child(game.gameObject, name, typeof(Animation)));
@@ -85,7 +100,7 @@ public static class Scenes
             }
         }
 
-        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events, canvasGo })
+        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events, placement, speaker, canvasGo })
         {
             Engine.FillPlaceholders(go);
         }
@@ -96,7 +111,7 @@ public static class Scenes
             UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(ui)).gameObject);
             field.SetValue(ui, null);
         }
-        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events })
+        foreach (GameObject go in new[] { loader, db, camera, capture, gestures, background, messenger, loading, events, placement, speaker })
         {
             go.SetActive(true);
         }
@@ -160,6 +175,16 @@ public static class Scenes
         c.toggleSample = Child(c.togglesLayout.gameObject, "toggleSample");
         Child(c.toggleSample, "mark");
         return c;
+    }
+
+    // A gift icon: uiGiftGo holds the picture and the button, so the button shows only with the icon.
+    static void Gift(GameObject parent, string name, bool showMoreDialog)
+    {
+        UIGiftIcon gift = Child(parent, name, typeof(UIGiftIcon)).GetComponent<UIGiftIcon>();
+        gift.showMoreDialog = showMoreDialog;
+        gift.uiGiftGo = Child(gift.gameObject, "uiGiftGo");
+        gift.uiGift = Child(gift.uiGiftGo, "uiGift", typeof(RawImage)).GetComponent<RawImage>();
+        gift.uiGiftBtn = Child(gift.uiGiftGo, "uiGiftBtn", typeof(Button)).GetComponent<Button>();
     }
 
     static RectTransform Rect(GameObject parent, string name, Vector2 size)

@@ -50,13 +50,15 @@ public class CaptureStillImage : MonoBehaviour
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         tex.Apply();
 
-        string dir = Path.GetDirectoryName(capturedImagedName);
+        // Callers may build the name with '\\' (ExportVoxPicture, written on Windows): either separator works.
+        string path = capturedImagedName.Replace('\\', '/');
+        string dir = Path.GetDirectoryName(path);
         if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
         {
             Directory.CreateDirectory(dir);
         }
-        File.WriteAllBytes(capturedImagedName, tex.EncodeToPNG());
-        Debug.Log("CaptureStillImage saved " + capturedImagedName);
+        File.WriteAllBytes(path, tex.EncodeToPNG());
+        Debug.Log("CaptureStillImage saved " + path);
 
         if (!string.IsNullOrEmpty(fileName))
         {

@@ -246,6 +246,7 @@ namespace UnityEngine
             if (enable && !b.m_EnabledState)
             {
                 b.m_EnabledState = true;
+                b.m_EnableTick = s_Tick;
                 if (!b.m_Started) s_PendingStart.Add(b);
                 CallMessage(b, "OnEnable", null);
             }
@@ -291,8 +292,9 @@ namespace UnityEngine
         static void RunMessage(List<Behaviour> list, string message)
         {
             if (list.Count == 0) return;
+            // As in Unity, a behaviour enabled during this pass gets the message from the next pass on.
             foreach (var b in list.ToArray())
-                if (b.m_Started && !b.m_Destroyed && b.m_EnabledState) CallMessage(b, message, null);
+                if (b.m_Started && !b.m_Destroyed && b.m_EnabledState && b.m_EnableTick != s_Tick) CallMessage(b, message, null);
         }
 
         static void Broadcast(string message, object arg)

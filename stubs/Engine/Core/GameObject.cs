@@ -344,6 +344,7 @@ namespace UnityEngine
         internal bool m_Awoken;
         internal bool m_EnabledState;
         internal bool m_Started;
+        internal long m_EnableTick = -1;
 
         public bool enabled
         {

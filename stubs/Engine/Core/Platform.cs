@@ -93,7 +93,7 @@ namespace UnityEngine
         public static string deviceModel { get { return "Stand-in"; } }
         public static string deviceName { get { return "Stand-in"; } }
         public static string deviceUniqueIdentifier { get { return "00000000-stand-in-device-000000000001"; } }
-        public static bool supportsImageEffects { get { return false; } }
+        public static bool supportsImageEffects { get { return true; } }
         public static string operatingSystem { get { return "Android OS 9 / API-28 (Stand-in)"; } }
     }
 }
