@@ -1,0 +1,609 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// One test a job (J1-J26 of PLAN.md), through the scenes the host builds and the input it delivers.
+public class JobTests : GameTest
+{
+    [Fact]
+    public void J1_BootShowsGdprStoresChoiceThenLibrary()
+    {
+        Boot(agreeGdpr: false);
+        Assert.True(Active("UIGDPRConfirmDialog(Clone)"));
+        Send("UIGDPRConfirmDialog(Clone)", "ClickDisagree");
+        Run(1);
+        Assert.False(Active("UIGDPRConfirmDialog(Clone)"));
+        JObject gdpr = JObject.Parse(PlayerPrefs.GetString("GDPRConfirm"));
+        Assert.False((bool)gdpr["agree"]);
+        Assert.False((bool)gdpr["firstShow"]);
+        Assert.True(UI.uiLibrary.IsShow());
+        Assert.Equal(12, Singleton<DataManager>.Instance.GetAllPics().Count);
+        Assert.Contains("admob", Singleton<AdSdk>.Instance.adConfg.providers);
+        Relaunch();
+        Assert.False(Active("UIGDPRConfirmDialog(Clone)"));
+    }
+
+    [Fact]
+    public void J2_LibraryTabsPagesScrollAndNewestBanners()
+    {
+        Boot();
+        Singleton<DataManager>.Instance.InsertPicDatas(Enumerable.Range(0, 15).Select(i => Row((7100 + i).ToString(), "0", "art", "t", "1", Day(-30), "1")).ToList());
+        Relaunch();
+        List<string> tabs = UICategoryItem.childItems.Select(c => c.categoryName).ToList();
+        Assert.Equal(new[] { "All", "popular", "animal", "kids", "food", "nature", "art", "building", "fashion", "holiday" }, tabs);
+        List<RectTransform> pages = UI.uiLibrary.GetPicturesWrapperList();
+        Assert.All(pages, p => Assert.NotEmpty(p.GetComponentsInChildren<UIPaintImageItem>(true)));
+        Assert.Equal(12, pages[0].GetComponentsInChildren<UIPaintImageItem>(true).Length);
+        UI.uiLibrary.mScroll.verticalNormalizedPosition = 0f;
+        Run(0.5f);
+        Assert.Equal(22, pages[0].GetComponentsInChildren<UIPaintImageItem>(true).Length);
+        UICategoryItem.GetItemByName("animal").OnClick();
+        Run(0.5f);
+        Assert.Equal("animal", UI.uiLibrary.mCurrentCategory.categoryName);
+        List<string> titles = UI.uiLibrary.GetComponentsInChildren<UIBannerItem>().Select(b => b.mBgTitle.text).ToList();
+        Assert.Equal(new[] { "Animals", "VIP", "Selfie" }, titles);
+    }
+
+    [Fact]
+    public void J3_TilesShowThumbnailsAndBadges()
+    {
+        Boot();
+        Singleton<DataManager>.Instance.InsertPicDatas(new List<List<string>> { Row("7001", "0", "art", "t", "1", Day(0), "1") });
+        Directory.CreateDirectory(Path.Combine(Data, "gray"));
+        File.Copy(Path.Combine(Engine.AssetsPath, "Resources", "Textures", "gray", "G6001.png"), Path.Combine(Data, "gray", "G7001.png"));
+        DataLevelSave done = new DataLevelSave("6002", Define.LevelType.normal) { levelFinished = true };
+        Singleton<GameSaveData>.Instance.Save("6002", done);
+        Singleton<DataLevel>.Instance.AddMyWorkLevel("6002");
+        Directory.CreateDirectory(Path.Combine(Data, "Thumbnail"));
+        Texture2D thumb = new Texture2D(5, 7);
+        File.WriteAllBytes(Path.Combine(Data, "Thumbnail", "U6002.png"), thumb.EncodeToPNG());
+        Relaunch();
+        Run(1);
+        UIPaintImageItem fresh = Tile(UI.uiLibrary, "7001"), video = Tile(UI.uiLibrary, "6003"), pay = Tile(UI.uiLibrary, "6004"), painted = Tile(UI.uiLibrary, "6002"), plain = Tile(UI.uiLibrary, "6001");
+        Assert.True(fresh.mNew.activeSelf);
+        Assert.False(plain.mNew.activeSelf || plain.mVideo.activeSelf || plain.mPay.activeSelf || plain.mDone.activeSelf);
+        Assert.True(video.mVideo.activeSelf && !video.mPay.activeSelf);
+        Assert.True(pay.mPay.activeSelf && !pay.mVideo.activeSelf);
+        Assert.True(painted.mDone.activeSelf);
+        Assert.True(plain.mImage.gameObject.activeSelf);
+        Assert.Equal(5, painted.mImage.texture.width);
+        Assert.NotEqual(5, plain.mImage.texture.width);
+    }
+
+    [Fact]
+    public void J4_OpenFreePictureLoadsModelWithOneButtonPerColour()
+    {
+        Boot();
+        Tile(UI.uiLibrary, "6001").OnClick();
+        Frames(2);
+        Assert.True(UI.uiLoading.IsShow());
+        Run(2);
+        Assert.True(Game.IsShow());
+        Assert.False(UI.uiLibrary.IsShow());
+        Assert.False(UI.uiLoading.IsShow());
+        Assert.Equal(4, Vox.allVox.Count);
+        Assert.Equal(new[] { 1, 2, 3 }, Vox.usedPallate);
+        Assert.Equal(3, Game.GetComponentsInChildren<UIPaintColorButton>().Count(b => b.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void J5_PaintTapAndLongPressDrag()
+    {
+        Boot();
+        Open("6005");
+        PaintMode();
+        Game.GetComponentsInChildren<UIPaintColorButton>()[1].OnClick();
+        Assert.Equal(Vox.usedPallate[1], Current);
+        int colour = Current, before = Left(colour);
+        GameObject voxel = Visible(colour);
+        Tap(voxel);
+        Assert.True(Painted(voxel));
+        Assert.Equal(before - 1, Left(colour));
+        Assert.Equal((before - 1).ToString(), Game.restLabel.text);
+        GameObject a = Visible(colour, v => !Painted(v));
+        GameObject b = Visible(colour, v => !Painted(v) && v != a);
+        Vector3 pa = Camera.main.WorldToScreenPoint(a.transform.position), pb = Camera.main.WorldToScreenPoint(b.transform.position);
+        FingerGestures.SimulateLongPress(pa);
+        Frames(2);
+        FingerGestures.SimulateDrag(pa, pb);
+        Frames(2);
+        Assert.True(Painted(a) && Painted(b));
+        Assert.True(Left(colour) <= before - 3);
+    }
+
+    [Fact]
+    public void J5_ArtistModeAfterVideoBucketFillsOneRegion()
+    {
+        Boot();
+        Open("6001");
+        PaintMode();
+        Game.ShowModelSelectGuide();
+        Run(1);
+        Assert.True(Active("UIPaintGuide(Clone)"));
+        Send("UIPaintGuide(Clone)", "ClickWatch");
+        Run(1);
+        FinishRewardedVideo();
+        Run(3);
+        Assert.True(Game.mArtistModel.activeSelf);
+        GameObject left = Vox.allVox["Voxel (0, 0, 0)"], right = Vox.allVox["Voxel (2, 0, 0)"];
+        Tap(left);
+        Assert.True(Painted(left));
+        Tap(left);
+        Run(0.5f);
+        Assert.False(Painted(right));
+        Assert.Equal(1, Left(1));
+    }
+
+    [Fact]
+    public void J6_HintsTwentyOnFirstPlayThenVideoGivesThree()
+    {
+        Boot();
+        Open("6005");
+        PaintMode();
+        Assert.Equal(20, PlayerPrefs.GetInt("AICount"));
+        Assert.Equal("20", Game.hintRestLabel.text);
+        int colour = Current, before = Left(colour);
+        Game.ShowHintTip();
+        Run(2);
+        Assert.Equal(19, PlayerPrefs.GetInt("AICount"));
+        Assert.Equal(before - 1, Left(colour));
+        Assert.Single(Vox.allVox.Values, Painted);
+        PlayerPrefs.SetInt("AICount", 0);
+        Game.ShowHintTip();
+        Run(1);
+        Assert.True(Active("UIAIColorGuide(Clone)"));
+        Send("UIAIColorGuide(Clone)", "ClickWatch");
+        Run(1);
+        FinishRewardedVideo();
+        Run(1);
+        Assert.Equal(3, PlayerPrefs.GetInt("AICount"));
+        Assert.True(Active("UIReward(Clone)"));
+        Assert.Equal("3", Game.hintRestLabel.text);
+    }
+
+    [Fact]
+    public void J7_LeavingSavesProgressAndReopeningRestores()
+    {
+        Boot();
+        Open("6005");
+        PaintMode();
+        int colour = Current;
+        GameObject voxel = Visible(colour);
+        Tap(voxel);
+        MVVoxel v = voxel.GetComponent<MVVoxModelVoxel>().voxel;
+        Back();
+        Run(2);
+        Assert.True(UI.uiLibrary.IsShow());
+        Assert.Equal(new[] { v.ToString() }, File.ReadAllLines(PadFile("6005")));
+        Assert.True(File.Exists(Path.Combine(Data, "Thumbnail", "U6005.png")));
+        Assert.Contains("6005", Singleton<DataLevel>.Instance.LoadMyWorkLevels());
+        Assert.Equal("6005", Singleton<DataLevel>.Instance.LoadLevel("6005").fileName);
+        Relaunch();
+        Open("6005");
+        Assert.Equal(31, Left(colour));
+        Assert.True(Painted(Vox.allVox[voxel.name]));
+    }
+
+    [Fact]
+    public void J8_LastVoxelFinishesWithTipsRateGalleryAndShare()
+    {
+        Boot();
+        SetRateAsks(2);
+        Relaunch();
+        Run(3);
+        Open("6001");
+        PaintMode();
+        PaintAll();
+        Assert.True(UI.mCurrentDataLevel.levelFinished);
+        Assert.True(Seen("UITipDone(Clone)", 2));
+        Assert.True(Seen("UITipRate(Clone)", 3));
+        Engine.FindActive("UITipRate(Clone)").GetComponent<UITipRate>().StarMark(5);
+        Run(1);
+        Assert.True(Singleton<RateController>.Instance.rated);
+        Run(5);
+        Game.SavePicture();
+        Assert.True(Seen("UITipSaved(Clone)", 2));
+        Assert.Single(Directory.GetFiles(Path.Combine(Data, "Gallery"), "camera_image*"));
+        Game.FBShare();
+        Run(1);
+        Assert.Contains(Log, l => l.Contains("ShareOnCancel") || l.Contains("cancel"));
+        Back();
+        Run(2);
+        Assert.True(Singleton<DataLevel>.Instance.LoadLevel("6001").levelFinished);
+    }
+
+    [Fact]
+    public void J9_VideoPictureUnlocksAfterRewardedVideo()
+    {
+        Boot();
+        Tile(UI.uiLibrary, "6003").OnClick();
+        Run(1);
+        Assert.False(Game.IsShow());
+        FinishRewardedVideo();
+        Run(1);
+        Assert.True(Active("UIUnlock(Clone)"));
+        Send("UIUnlock(Clone)", "ClickOK");
+        Run(3);
+        Assert.True(Game.IsShow());
+        Assert.Equal("6003", Game.VoxName);
+        Assert.Equal(Define.LevelType.normal, UI.mCurrentDataLevel.levelType);
+    }
+
+    [Fact]
+    public void J10_PayPictureShowsPricesPurchaseFailsVipPlays()
+    {
+        Boot();
+        Tile(UI.uiLibrary, "6004").OnClick();
+        Run(1.5f);
+        Assert.True(Active("UIPay(Clone)"));
+        UIPay pay = Engine.FindActive("UIPay(Clone)").GetComponent<UIPay>();
+        Assert.Contains(pay, UI.uiLibrary.GetFloatSonDialog());
+        Assert.Contains("$1.99", pay.uiWeek.text);
+        pay.OnSubscriptWeekly();
+        Run(1);
+        Assert.False(Active("UIPay(Clone)"));
+        Assert.False(Game.IsShow());
+        Application.SetInternetReachability(NetworkReachability.NotReachable);
+        Tile(UI.uiLibrary, "6004").OnClick();
+        Run(1);
+        Assert.True(Active("UITimeOut(Clone)"));
+        Send("UITimeOut(Clone)", "ClickOK");
+        Run(1);
+        MakeVip();
+        Tile(UI.uiLibrary, "6004").OnClick();
+        Run(2);
+        Assert.True(Game.IsShow());
+        Assert.Equal("6004", Game.VoxName);
+    }
+
+    [Fact]
+    public void J11_BannersOpenTopicPayAndSelfie()
+    {
+        Boot();
+        UIBannerItem[] banners = UI.uiLibrary.GetComponentsInChildren<UIBannerItem>();
+        banners.First(b => b.mBgTitle.text == "VIP").OnClick();
+        Run(1);
+        Assert.True(Active("UIPay(Clone)"));
+        Engine.FindActive("UIPay(Clone)").GetComponent<UIPay>().DoClose();
+        Run(1);
+        banners.First(b => b.mBgTitle.text == "Animals").OnClick();
+        Run(1);
+        Assert.True(UI.uiTopicLibrary.IsShow());
+        Assert.Equal("Animals", UI.uiTopicLibrary.mTitle.text);
+        Assert.Equal(new[] { "6002", "6003", "6005" }, Tiles(UI.uiTopicLibrary).Select(t => t.mDataLevelName));
+        Back();
+        Run(1);
+        Assert.True(UI.uiLibrary.IsShow());
+        banners.First(b => b.mBgTitle.text == "Selfie").OnClick();
+        Run(1);
+        Assert.True(UI.uiImport.IsShow());
+    }
+
+    [Fact]
+    public void J12_MyWorksNewestFirstAndReopen()
+    {
+        Boot();
+        foreach (string pic in new[] { "6001", "6002" })
+        {
+            Open(pic);
+            PaintMode();
+            Tap(Visible(Current));
+            Back();
+            Run(2);
+        }
+        UI.uiLibrary.ShowMyWorks();
+        Run(1);
+        Assert.True(UI.uiMyWorks.IsShow());
+        Assert.Equal(new[] { "6002", "6001" }, Tiles(UI.uiMyWorks).Select(t => t.mDataLevelName));
+        Relaunch();
+        UI.uiLibrary.ShowMyWorks();
+        Run(1);
+        Assert.Equal(new[] { "6002", "6001" }, Tiles(UI.uiMyWorks).Select(t => t.mDataLevelName));
+        Tile(UI.uiMyWorks, "6001").OnClick();
+        Run(2);
+        Assert.True(Game.IsShow());
+        Assert.Equal(1, Vox.allVox.Values.Count(Painted));
+    }
+
+    [Fact]
+    public void J13_CameraMosaicSliderPhotoGalleryAndSave()
+    {
+        Boot();
+        UICamera camera = UI.canvas.GetComponentInChildren<UICamera>(true);
+        UI.uiLibrary.ShowImport();
+        Run(1);
+        UI.uiImport.JumpTo(camera);
+        Run(2);
+        Assert.True(camera.IsShow());
+        Assert.True(camera.mImage.gameObject.activeSelf);
+        int size = camera.mImage.texture.width;
+        camera.mScrollBar.value = 0f;
+        Run(0.2f);
+        Assert.True(camera.mImage.texture.width < size);
+        camera.TakePhoto();
+        Frames(2);
+        Assert.True(camera.mConfirm.activeSelf);
+        camera.Save();
+        Run(3);
+        string work = Singleton<DataLevel>.Instance.LoadCameraWorkLevels().Single();
+        Assert.StartsWith("camera_image", work);
+        Assert.True(File.Exists(Path.Combine(Data, work + ".png")));
+        Directory.CreateDirectory(Path.Combine(Data, "Gallery"));
+        File.WriteAllBytes(Path.Combine(Data, "Gallery", "pick.png"), new Texture2D(64, 64).EncodeToPNG());
+        Relaunch();
+        UI.uiLibrary.ShowImport();
+        Run(1);
+        Assert.Contains(work, UI.uiImport.GetComponentsInChildren<UIPaintImageItem>(true).Select(t => t.mDataLevelName));
+        camera = UI.canvas.GetComponentInChildren<UICamera>(true);
+        UI.uiImport.JumpTo(camera);
+        Run(2);
+        camera.ImprotPhoto();
+        Run(1);
+        Assert.True(camera.mConfirm.activeSelf);
+        Assert.NotNull(camera.mImage.texture);
+    }
+
+    [Fact]
+    public void J14_OptionsPersistAndOfferGuideRateContactRestore()
+    {
+        Boot();
+        UI.uiLibrary.ShowOption();
+        Run(1);
+        Assert.True(UI.uiOption.IsShow());
+        UI.uiOption.ToggleSound.isOn = false;
+        UI.uiOption.ToggleHighlight.isOn = false;
+        UI.uiOption.ToggleMagnifier.isOn = true;
+        UI.uiOption.HowToPlay();
+        Run(1);
+        Assert.True(Active("UIGuide(Clone)"));
+        UI.uiOption.Rate();
+        UI.uiOption.Contact();
+        UI.uiOption.RestorePurchases();
+        Run(1);
+        Assert.Contains(Log, l => l.Contains("showRate"));
+        Assert.Contains(Log, l => l.Contains("feedback"));
+        Assert.Contains(Log, l => l.Contains("RestorePurchases result"));
+        Relaunch();
+        DataSetting s = Singleton<DataSetting>.Instance;
+        Assert.False(s.GetGameSound());
+        Assert.False(s.GetHighlight());
+        Assert.True(s.GetMagnifier());
+    }
+
+    [Fact]
+    public void J15_GuideOnFirstPlayOnlyAndModeTips()
+    {
+        Boot();
+        Open("6001", guide: false);
+        Assert.True(Active("UIGuide(Clone)"));
+        Send("UIGuide(Clone)", "ClickContinue");
+        Run(1);
+        Assert.False(Active("UIGuide(Clone)"));
+        Assert.True(Game.mModelConfirmBtn.activeSelf);
+        PaintMode();
+        Assert.True(Game.mPaintModeTips.activeSelf);
+        Assert.False(Game.mArtistModeTips.activeSelf);
+        Back();
+        Run(2);
+        Open("6002", guide: false);
+        Assert.False(Active("UIGuide(Clone)"));
+    }
+
+    [Fact]
+    public void J16_BackKeyOnEachScreenAndQuitDialog()
+    {
+        Boot();
+        Open("6001", guide: false);
+        Back();
+        Run(1);
+        Assert.False(Active("UIGuide(Clone)"));
+        Assert.True(Game.IsShow());
+        Back();
+        Run(2);
+        Assert.True(UI.uiLibrary.IsShow());
+        Back();
+        Run(1);
+        Assert.Contains(Log, l => l.Contains("moveTaskToBack"));
+        UIHome home = UI.canvas.GetComponentInChildren<UIHome>(true);
+        UI.uiLibrary.JumpTo(home);
+        Run(1);
+        Back();
+        Run(2);
+        Assert.True(Active("UIAdQuit(Clone)") || Active("UIQuitWindow(Clone)"));
+        Assert.True(home.IsShow());
+        Back();
+        Run(2);
+        Assert.False(Active("UIAdQuit(Clone)") || Active("UIQuitWindow(Clone)"));
+        Assert.True(home.IsShow());
+    }
+
+    [Fact]
+    public void J17_SelfAdsDownloadCacheMoreListAndPlacements()
+    {
+        Boot();
+        WaitForSelfAds();
+        Assert.True(Singleton<AssetDownloader>.Instance.IsAssetCached(SelfAd.icon_url + "gift_box.png"));
+        Assert.NotNull(Singleton<SelfAd>.Instance.GetAvaiableAd("quit", true));
+        Assert.Equal(2, Singleton<AdRewardBoard>.Instance.GetAdRewardList().Count);
+        UI.ShowMore();
+        Run(1);
+        Assert.True(UI.uiMore.IsShow());
+        Assert.Equal(2, UI.uiMore.GetComponentsInChildren<UIMoreListItem>().Length);
+        for (int i = 0; i < 600 && SelfAdPlacement.Instance.GetRandomAdUnit() == null; i++) Engine.Step();
+        Singleton<DataManager>.Instance.InsertPicDatas(Enumerable.Range(0, 10).Select(i => Row((7200 + i).ToString(), "0", "art", "t", "1", Day(-30), "1")).ToList());
+        Relaunch();
+        WaitForSelfAds();
+        Run(3);
+        Assert.Single(UI.uiLibrary.mBannerScrollController.GetComponentsInChildren<UIAdPlacement>(true));
+        UI.uiLibrary.mScroll.verticalNormalizedPosition = 0f;
+        Run(1);
+        Assert.Single(UI.uiLibrary.GetPicturesWrapperList()[0].GetComponentsInChildren<UIAdPlacement>());
+    }
+
+    [Fact]
+    public void J18_ProvidersStartFromRemoteConfigAndEventsReachGame()
+    {
+        var events = new List<AdBase.AdEvent>();
+        Messenger.AddListener<AdBase, AdBase.AdEvent>(AdSdk.MESSAGE_ADSDK_EVENT, (ad, e) => events.Add(e));
+        Boot();
+        foreach (string id in new[] { "admob", "fb", "vg5", "ironsrc" })
+        {
+            Assert.Contains(Log, l => l.StartsWith("AdSdk Init " + id + ","));
+        }
+        Assert.Contains(AdBase.AdEvent.banner_failed, events);
+        Assert.False(UI.mAdBannerLoaded);
+    }
+
+    [Fact]
+    public void J19_ReminderWhenPausedUnfinishedAndRemoteSchedule()
+    {
+        Boot();
+        List<Models.NotificationRecord> records = Models.NotificationUtil.Records;
+        Assert.Equal(new[] { 0, 1, 2 }, records.Where(r => r.action == "set").Select(r => r.id));
+        Assert.Equal(120 * 3600f, records.First(r => r.id == 2).delaySeconds);
+        Open("6001");
+        records.Clear();
+        Engine.Pause(true);
+        Assert.Contains(records, r => r.action == "set" && r.id == 1000 && r.delaySeconds == 3600f);
+        Engine.Pause(false);
+        Assert.Equal("clean", records.Last(r => r.id == 1000).action);
+    }
+
+    [Fact]
+    public void J20_WatchdogDecidesSafePicturesAndSelfAdGates()
+    {
+        Boot();
+        Assert.True(Singleton<WatchDog>.Instance.isInit);
+        Assert.False(Singleton<WatchDog>.Instance.isDog);
+        Assert.Contains(Log, l => l.Contains("WatchDog chekcUrl resp"));
+        Assert.Contains("6012", Singleton<DataManager>.Instance.GetAllPics().Select(p => p.pic_id));
+        Assert.False(Singleton<AdSdk>.Instance.IsShowSelfAd());
+        WaitForSelfAds();
+        Assert.True(Singleton<AdSdk>.Instance.IsShowSelfAd());
+    }
+
+    [Fact]
+    public void J21_HomeGalleryRowsAndCategoryLevelScreen()
+    {
+        Boot();
+        UIHome home = UI.canvas.GetComponentInChildren<UIHome>(true);
+        UI.uiLibrary.JumpTo(home);
+        Run(1);
+        UIGalleryItem[] rows = home.GetComponentsInChildren<UIGalleryItem>();
+        Assert.Equal(9, rows.Length);
+        UIGalleryItem animal = rows.Single(r => r.mTitle.text == "animal");
+        Assert.Equal(new[] { "6005", "6003", "6002" }, animal.GetComponentsInChildren<UIPaintImageItem>(true).Select(t => t.mDataLevelName));
+        animal.OnClick();
+        Run(1);
+        Assert.True(UI.uiLevel.IsShow());
+        Assert.Equal(3, UI.uiLevel.GetComponentsInChildren<UIPaintImageItem>().Length);
+        Tile(UI.uiLevel, "6002").OnClick();
+        Run(2);
+        Assert.True(Game.IsShow());
+    }
+
+    [Fact]
+    public void J22_LibraryPagesFollowTheCatalogueQueries()
+    {
+        Boot();
+        List<RectTransform> pages = UI.uiLibrary.GetPicturesWrapperList();
+        Assert.Equal(new[] { "6001", "6005", "6011", "6010", "6009", "6008", "6007", "6006", "6004", "6003", "6002" }, Names(pages[0]));
+        Assert.Equal(new[] { "6005", "6003", "6002" }, Names(pages[2]));
+        Assert.Equal("#96EBF6", Singleton<DataManager>.Instance.GetBackground("6001"));
+        Open("6008");
+        Assert.Equal("E0E0FF", Game.BackGround);
+    }
+
+    static IEnumerable<string> Names(RectTransform page) { return page.GetComponentsInChildren<UIPaintImageItem>(true).Select(t => t.mDataLevelName); }
+
+    [Fact]
+    public void J23_ColourConversionsAndGrayScaleEffect()
+    {
+        HSVColor.ColorHSV hsv = HSVColor.RgbToHsv(new HSVColor.ColorRGB(255, 0, 0));
+        Assert.Equal(new[] { 0, 255, 255 }, new[] { hsv.H, hsv.S, hsv.V });
+        HSVColor.ColorRGB rgb = HSVColor.HsvToRgb(HSVColor.RgbToHsv(new HSVColor.ColorRGB(30, 144, 255)));
+        Assert.InRange(rgb.R, 28, 32);
+        Assert.InRange(rgb.G, 142, 146);
+        Assert.Equal(255, rgb.B);
+    }
+
+    [Fact]
+    public void J24_DevToolsExportGrayThumbnailsAndFindHiddenVoxels()
+    {
+        Boot();
+        string models = Path.Combine(Data, "models");
+        Directory.CreateDirectory(models);
+        foreach (string m in new[] { "6001", "6007" })
+        {
+            File.Copy(Path.Combine(Engine.AssetsPath, "Resources", "Model", m + ".bytes"), Path.Combine(models, m + ".bytes"));
+        }
+        GameObject go = Engine.Build("ExportVoxPicture", null, typeof(ExportVoxPicture));
+        ExportVoxPicture export = go.GetComponent<ExportVoxPicture>();
+        export.filePath = models;
+        export.exportPath = Path.Combine(Data, "gray");
+        export.isStart = true;
+        Run(2);
+        string[] pngs = Directory.GetFiles(Data, "*.png", SearchOption.AllDirectories);
+        Assert.Contains(pngs, p => p.EndsWith("G6001.png"));
+        Assert.Contains(pngs, p => p.EndsWith("G6007.png"));
+
+        GameObject finder = Engine.Build("FindUnPaintVoxs", null, typeof(FindUnPaintVoxs));
+        MVVoxModel model = new GameObject("6007").AddComponent<MVVoxModel>();
+        var load = model.LoadVOXFile("Model/6007");
+        finder.GetComponent<FindUnPaintVoxs>().StartCoroutine(load);
+        Run(0.2f);
+        var find = finder.GetComponent<FindUnPaintVoxs>();
+        find.mTarget = model.transform;
+        find.StartCoroutine(find.FindVoxel(model, "6007"));
+        Run(15);
+        Assert.Contains(Log, l => l.Contains("This is vox is unfail : 6007, failVoxsCount : 1"));
+        Assert.True(Vox.allVox["Voxel (1, 1, 1)"].activeSelf);
+        Assert.False(Vox.allVox["Voxel (0, 0, 0)"].activeSelf);
+    }
+
+    [Fact]
+    public void J25_StoresPersistAcrossLaunches()
+    {
+        Boot();
+        Open("6001");
+        Assert.Equal(1, Singleton<DataStatistics>.Instance.playTimes);
+        Singleton<DataUser>.Instance.AddCoins(5);
+        Singleton<DataUser>.Instance.SetBestScore(40);
+        Singleton<DataUser>.Instance.SetBestScore(30);
+        Singleton<DataTheme>.Instance.SetDataTheme(2, 2);
+        Singleton<DataGameTarget>.Instance.SetStartGameWith(3);
+        Singleton<DataGameStrategy>.Instance.ResetAllData();
+        Strategy s = Singleton<DataGameStrategy>.Instance.GetStrategyByScore(0);
+        Assert.Equal(5, s.balls.Count);
+        Assert.Equal(3, s.shoots.Count);
+        Relaunch();
+        Assert.Equal(5, Singleton<DataUser>.Instance.GetDataUser().coins);
+        Assert.Equal(40, Singleton<DataUser>.Instance.GetDataUser().bestScore);
+        Assert.Equal(new[] { 1, 0, 2 }, Singleton<DataTheme>.Instance.GetDataThemes());
+        Assert.Equal(3, Singleton<DataGameTarget>.Instance.GetStartGameWith());
+        Assert.Equal(1, Singleton<DataStatistics>.Instance.playTimes);
+    }
+
+    [Fact]
+    public void J26_BootSceneShowsProgressThenLoadsGame()
+    {
+        SceneManager.LoadScene(Scenes.Boot);
+        QuickLoad quick = UnityEngine.Object.FindObjectOfType<QuickLoad>();
+        var seen = new List<float>();
+        for (int i = 0; i < 400 && SceneManager.GetActiveScene().name != Scenes.Game; i++)
+        {
+            Engine.Step();
+            if (quick != null) seen.Add(quick.loadingImage.fillAmount);
+        }
+        Assert.Equal(Scenes.Game, SceneManager.GetActiveScene().name);
+        Assert.Equal(1f, seen.Max());
+        Assert.True(seen.Count(f => f > 0 && f < 1) > 10);
+        Run(2);
+        Assert.True(UI.uiLibrary.IsShow());
+    }
+}
