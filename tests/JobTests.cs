@@ -530,6 +530,15 @@ public class JobTests : GameTest
         Assert.InRange(rgb.R, 28, 32);
         Assert.InRange(rgb.G, 142, 146);
         Assert.Equal(255, rgb.B);
+
+        GameObject cam = Engine.Build("GrayCamera", null, typeof(Camera));
+        GrayScale gray = cam.AddComponent<GrayScale>();
+        gray.GrayShader = Shader.Find("Hidden/GrayScale");
+        gray.intensity = 2f;
+        Frames(2);
+        cam.GetComponent<Camera>().Render();
+        Assert.True(gray.enabled);
+        Assert.Equal(1f, gray.intensity);
     }
 
     [Fact]
