@@ -4,9 +4,9 @@ using UnityEngine.Purchasing;
 
 public class IAPManager : Singleton<IAPManager>, IStoreListener
 {
-    public static string weeklyGooglePlaySubscription = "pixelcolor3d.vip.weekly";
-    public static string monthlyGooglePlaySubscription = "pixelcolor3d.vip.monthly";
-    public static string yearlyGooglePlaySubscription = "pixelcolor3d.vip.yearly";
+    public static string weeklyGooglePlaySubscription = "vip.subscription.weekly";
+    public static string monthlyGooglePlaySubscription = "vip.subscription.monthly";
+    public static string yearlyGooglePlaySubscription = "vip.subscription.yearly";
 
     IStoreController storeController;
     IExtensionProvider storeExtensionProvider;
