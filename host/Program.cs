@@ -32,10 +32,9 @@ public static class Program
                 break;
             }
         }
-        // The app quits: OnApplicationQuit, then PlayerPrefs reach the disk as Unity writes them on quit.
+        // The app quits: OnApplicationQuit, then the engine writes PlayerPrefs, as Unity does on quit.
         Application.Quit();
         Engine.Step();
-        PlayerPrefs.Save();
         return 0;
     }
 

@@ -102,6 +102,7 @@ namespace UnityEngine
             {
                 s_QuitSent = true;
                 Broadcast("OnApplicationQuit", null);
+                PlayerPrefs.Save();
             }
             Input.EndFrame();
             Compact();
