@@ -976,9 +976,9 @@ public class UI3DGame : UIDialog
     }
     public override void DoClose()
     {
+        if (floatSonDialog.Count != 0) return;
         isExitting = true;
         mModel = Model.NONE;
-        if (floatSonDialog.Count != 0) return;
 
 		if(mShowSave)
 		{

@@ -403,6 +403,15 @@ public class JobTests : GameTest
         Run(1);
         Assert.False(Active("UIGuide(Clone)"));
         Assert.True(Game.IsShow());
+        PaintMode();
+        Game.ShowModelSelectGuide();
+        Run(1);
+        Back();
+        Run(1);
+        Assert.False(Active("UIPaintGuide(Clone)"));
+        GameObject voxel = Visible(Current);
+        Tap(voxel);
+        Assert.True(Painted(voxel));
         Back();
         Run(2);
         Assert.True(UI.uiLibrary.IsShow());
