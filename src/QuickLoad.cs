@@ -11,6 +11,7 @@ public class QuickLoad : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
+        Singleton<WatchDog>.Instance.CheckDog(string.Empty);
         StartCoroutine(Loading());
     }
 	

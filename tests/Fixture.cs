@@ -69,7 +69,8 @@ public abstract class GameTest : IDisposable
 
     protected void Boot(bool agreeGdpr = true)
     {
-        SceneManager.LoadScene(Scenes.Game);
+        SceneManager.LoadScene(Scenes.Boot);
+        for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != Scenes.Game; i++) Engine.Step();
         Run(3);
         GameObject gdpr = Engine.FindActive("UIGDPRConfirmDialog(Clone)");
         if (agreeGdpr && gdpr != null)

@@ -490,7 +490,7 @@ public class JobTests : GameTest
         Assert.True(Singleton<WatchDog>.Instance.isInit);
         Assert.False(Singleton<WatchDog>.Instance.isDog);
         Assert.Contains(Log, l => l.Contains("WatchDog chekcUrl resp"));
-        Assert.Contains("6012", Singleton<DataManager>.Instance.GetAllPics().Select(p => p.pic_id));
+        Assert.Contains("6012", Names(UI.uiLibrary.GetPicturesWrapperList()[0]));
         Assert.False(Singleton<AdSdk>.Instance.IsShowSelfAd());
         WaitForSelfAds();
         Assert.True(Singleton<AdSdk>.Instance.IsShowSelfAd());
@@ -521,7 +521,7 @@ public class JobTests : GameTest
     {
         Boot();
         List<RectTransform> pages = UI.uiLibrary.GetPicturesWrapperList();
-        Assert.Equal(new[] { "6001", "6005", "6011", "6010", "6009", "6008", "6007", "6006", "6004", "6003", "6002" }, Names(pages[0]));
+        Assert.Equal(new[] { "6001", "6005", "6012", "6011", "6010", "6009", "6008", "6007", "6006", "6004", "6003", "6002" }, Names(pages[0]));
         Assert.Equal(new[] { "6005", "6003", "6002" }, Names(pages[2]));
         Assert.Equal("#96EBF6", Singleton<DataManager>.Instance.GetBackground("6001"));
         Open("6008");

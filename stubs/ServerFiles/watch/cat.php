@@ -1,1 +1,1 @@
-{"is_hit":0,"is_teu":0}
+{"is_hit":0,"is_teu":1}
