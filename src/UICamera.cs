@@ -160,6 +160,7 @@ public class UICamera : UIDialog
             List<Color> colorPal = Singleton<TexturePool>.Instance.CollectTextureColors(rotationTexture);
             List<Color> blackWhites = Singleton<TexturePool>.Instance.CollectBlackAndWhite(colorPal);
             UIControl.gUIControl.SetCurrentLevelState(Singleton<DataLevel>.Instance.LoadLevel(n));
+            UIControl.gUIControl.ui3DGame.VoxName = n;
             UIControl.gUIControl.PreStartGame(new Callback(() =>
             {
                 SetSonDialog(UIControl.gUIControl.ui3DGame);

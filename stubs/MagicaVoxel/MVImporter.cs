@@ -1,4 +1,4 @@
-// Stand-in for the MagicaVoxel importer (MVImporter): parses .vox (SIZE, XYZI, RGBA) and builds one "Voxel (x, y, z)" object per voxel.
+// Stand-in for the MagicaVoxel importer (MVImporter): parses .vox (SIZE, XYZI, RGBA), or makes a model of a saved photo, and builds one "Voxel (x, y, z)" object per voxel.
 // MagicaVoxel is z-up: a .vox voxel (x, y, z) becomes game voxel (x, z, y), so vox.sizeY is the height; each voxel's local
 // position is (x - sizeX / 2 + 0.5, y - sizeY / 2 + 0.5, z - sizeZ / 2 + 0.5), the model's box centred on its object.
 using System;
@@ -78,6 +78,33 @@ public class MVImporter
                 foreach (byte[] v in raw)
                     if (v[0] < sx && v[1] < sy && v[2] < sz) main.voxelChunk.voxels[v[0], v[2], v[1]] = v[3];
         }
+        return main;
+    }
+
+    // A photo as a model: one voxel per opaque pixel in a single layer facing the camera (x right, image rows upward, z = 0),
+    // each colour of the photo a palette entry in the order first met (the saved mosaic has few colours).
+    public static MVMainChunk FromPhoto(byte[] image)
+    {
+        var tex = new Texture2D(2, 2);
+        tex.LoadImage(image);
+        var main = new MVMainChunk { sizeX = tex.width, sizeY = tex.height, sizeZ = 1 };
+        main.voxelChunk.voxels = new byte[tex.width, tex.height, 1];
+        var index = new Dictionary<Color32, byte>();
+        Color32[] pixels = tex.GetPixels32();
+        for (int y = 0; y < tex.height; y++)
+            for (int x = 0; x < tex.width; x++)
+            {
+                Color32 c = pixels[x + y * tex.width];
+                if (c.a == 0) continue;
+                c.a = 255;
+                byte k;
+                if (!index.TryGetValue(c, out k))
+                {
+                    index[c] = k = (byte)(index.Count + 1);
+                    main.palatte[k] = c;
+                }
+                main.voxelChunk.voxels[x, y, 0] = k;
+            }
         return main;
     }
 
