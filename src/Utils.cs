@@ -39,15 +39,18 @@ namespace SolviVex
             return File.Exists(path);
         }
 
+        static readonly DateTime started = DateTime.UtcNow;
+
         // Seconds since 1970-01-01 UTC.
         public static int GetTimeStamp()
         {
             return (int)GetUnixTime();
         }
 
+        // The clock when first read, advanced by the game's time since start, so stamps taken seconds of play apart differ.
         public static long GetUnixTime()
         {
-            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            return (long)(started.AddSeconds(Time.realtimeSinceStartup) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
         }
 
         public static int ParserInt(string value, int defaultValue)

@@ -220,16 +220,6 @@ public abstract class GameTest : IDisposable
         public T GetExtension<T>() where T : IStoreExtension { return default(T); }
     }
 
-    // The ad network reports a rewarded video watched to the end (Vungle's video placement from the remote settings).
-    protected static void FinishRewardedVideo()
-    {
-        var field = typeof(Vungle).GetField("onAdFinishedEvent", BindingFlags.NonPublic | BindingFlags.Static);
-        var handler = (Action<string, AdFinishedEventArgs>)field.GetValue(null);
-        Assert.True(handler != null, "Vungle not started");
-        handler("REWARDED-0000001", new AdFinishedEventArgs { IsCompletedView = true });
-        Frames(3);
-    }
-
     // ---- catalogue rows with dates relative to now ----
 
     protected static string Day(int daysFromToday) { return DateTime.Now.Date.AddDays(daysFromToday).ToString("yyyyMMdd"); }

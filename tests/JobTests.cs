@@ -127,7 +127,6 @@ public class JobTests : GameTest
         Assert.True(Active("UIPaintGuide(Clone)"));
         Send("UIPaintGuide(Clone)", "ClickWatch");
         Run(1);
-        FinishRewardedVideo();
         Run(3);
         Assert.True(Game.mArtistModel.activeSelf);
         GameObject left = Vox.allVox["Voxel (0, 0, 0)"], right = Vox.allVox["Voxel (2, 0, 0)"];
@@ -159,7 +158,6 @@ public class JobTests : GameTest
         Assert.True(Active("UIAIColorGuide(Clone)"));
         Send("UIAIColorGuide(Clone)", "ClickWatch");
         Run(1);
-        FinishRewardedVideo();
         Run(1);
         Assert.Equal(3, PlayerPrefs.GetInt("AICount"));
         Assert.True(Active("UIReward(Clone)"));
@@ -224,20 +222,36 @@ public class JobTests : GameTest
         Tile(UI.uiLibrary, "6003").OnClick();
         Run(1);
         Assert.False(Game.IsShow());
-        FinishRewardedVideo();
-        Run(1);
         Assert.True(Active("UIUnlock(Clone)"));
         Send("UIUnlock(Clone)", "ClickOK");
         Run(3);
         Assert.True(Game.IsShow());
         Assert.Equal("6003", Game.VoxName);
         Assert.Equal(Define.LevelType.normal, UI.mCurrentDataLevel.levelType);
+        Send("UIGuide(Clone)", "ClickContinue");
+        PaintMode();
+        Tap(Visible(Current));
+        Back();
+        Run(2);
+        Assert.False(Tile(UI.uiLibrary, "6003").mVideo.activeSelf);
     }
 
     [Fact]
     public void J10_PayPictureShowsPricesPurchaseFailsVipPlays()
     {
-        Boot();
+        Stubs.Devices.HasStore = false;
+        try
+        {
+            Boot();
+            Tile(UI.uiLibrary, "6004").OnClick();
+            Run(1);
+            Assert.True(Active("UITimeOut(Clone)"));
+        }
+        finally
+        {
+            Stubs.Devices.HasStore = true;
+        }
+        Relaunch();
         Tile(UI.uiLibrary, "6004").OnClick();
         Run(1.5f);
         Assert.True(Active("UIPay(Clone)"));

@@ -1,4 +1,5 @@
-// Stand-in settings for the device stand-ins: the gallery folder (PROGRAM_GALLERY) and the camera's image file (PROGRAM_CAMERA_IMAGE).
+// Stand-in settings for the device stand-ins: the gallery folder (PROGRAM_GALLERY), the camera's image file (PROGRAM_CAMERA_IMAGE)
+// and whether the device has the store (PROGRAM_STORE=none: it has not).
 using System;
 using System.IO;
 using UnityEngine;
@@ -9,6 +10,8 @@ namespace Stubs
     {
         static string galleryPath = Environment.GetEnvironmentVariable("PROGRAM_GALLERY");
         static string cameraImagePath = Environment.GetEnvironmentVariable("PROGRAM_CAMERA_IMAGE");
+
+        public static bool HasStore = Environment.GetEnvironmentVariable("PROGRAM_STORE") != "none";
 
         public static string GalleryPath
         {

@@ -1,4 +1,5 @@
-// Stand-in for the Google Mobile Ads Unity plugin (legacy API): nothing loads; each load answers OnAdFailedToLoad on a later frame.
+// Stand-in for the Google Mobile Ads Unity plugin (legacy API): nothing loads; each load answers OnAdFailedToLoad on a later frame,
+// but the rewarded video plays to its end when the device shows one (Stubs.RewardedVideo).
 using System;
 using Stubs;
 using UnityEngine;
@@ -137,12 +138,29 @@ namespace GoogleMobileAds.Api
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
 
+        bool offered;
+
         RewardBasedVideoAd() { }
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
             Debug.Log("GoogleMobileAds: RewardBasedVideoAd.LoadAd " + adUnitId);
             NoFill.Fail(this, () => OnAdFailedToLoad);
+            if (!offered)
+            {
+                offered = true;
+                RewardedVideo.Offer(PlayToEnd);
+            }
+        }
+
+        // When the device shows a rewarded video: it loads, opens, rewards and closes.
+        void PlayToEnd()
+        {
+            Debug.Log("GoogleMobileAds: rewarded video played to the end");
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() { return false; }

@@ -1,4 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises, lists products with prices, answers unpaid (every purchase fails, restore finds nothing).
+// Stand-in for Unity IAP (UnityEngine.Purchasing): initialises, lists products with prices, answers unpaid (every purchase fails, restore finds nothing);
+// on a device without the store (Stubs.Devices.HasStore) initialisation is never answered.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -162,6 +163,11 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            if (!Devices.HasStore)
+            {
+                Debug.Log("Purchasing: no store on this device, initialisation unanswered");
+                return;
+            }
             var list = new List<Product>();
             foreach (ProductDefinition d in builder.ordered)
             {

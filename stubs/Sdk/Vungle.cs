@@ -1,4 +1,5 @@
-// Stand-in for the Vungle Unity SDK: init reports onInitializeEvent on a later frame; nothing loads, so no ad becomes playable.
+// Stand-in for the Vungle Unity SDK: init reports onInitializeEvent on a later frame; nothing loads, so no ad becomes playable,
+// but its rewarded video is watched to the end when the device shows one (Stubs.RewardedVideo).
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -28,6 +29,16 @@ public static class Vungle
     public static void init(string appId, string[] placements)
     {
         Debug.Log("Vungle: init " + appId + " placements " + string.Join(",", placements ?? new string[0]));
+        // The game lists its rewarded video placement last; when the device shows a video, it is watched to the end.
+        if (placements != null && placements.Length > 0)
+        {
+            string video = placements[placements.Length - 1];
+            RewardedVideo.Offer(() =>
+            {
+                if (logEnabled) Debug.Log("Vungle: " + video + " watched to the end");
+                if (onAdFinishedEvent != null) onAdFinishedEvent(video, new AdFinishedEventArgs { IsCompletedView = true });
+            });
+        }
         SdkPump.Post(() =>
         {
             if (onInitializeEvent != null) onInitializeEvent();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AndroidJavaObject, AndroidJavaClass and AndroidJavaProxy: calls are logged as "[java] Class.method(args)" and return defaults or stand-in objects.
+// Stand-in for UnityEngine's AndroidJavaObject, AndroidJavaClass and AndroidJavaProxy: calls are logged as "[java] Class.method(args)" and return defaults or stand-in objects; showRewardedVideo(true) plays a rewarded video (Stubs.RewardedVideo).
 using System;
 using System.Linq;
 using System.Reflection;
@@ -31,7 +31,12 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) => Log(mClassName + "." + methodName, args);
         public T Call<T>(string methodName, params object[] args) { Log(mClassName + "." + methodName, args); return Result<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) => Log(mClassName + "." + methodName, args);
+        public void CallStatic(string methodName, params object[] args)
+        {
+            Log(mClassName + "." + methodName, args);
+            // The game's helper shows a rewarded video: the device plays one (Stubs.RewardedVideo); false rewards nothing.
+            if (methodName == "showRewardedVideo" && args.Length == 1 && true.Equals(args[0])) Stubs.RewardedVideo.Show();
+        }
         public T CallStatic<T>(string methodName, params object[] args) { Log(mClassName + "." + methodName, args); return Result<T>(methodName); }
         public T Get<T>(string fieldName) { LogField(mClassName + "." + fieldName, null); return Result<T>(fieldName); }
         public void Set<T>(string fieldName, T val) => LogField(mClassName + "." + fieldName, new object[] { val });
