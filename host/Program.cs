@@ -18,6 +18,19 @@ public static class Program
             Stubs.LocalServer.Start();
         }
         Scenes.Register();
+        if (Environment.GetEnvironmentVariable("PROGRAM_SCENE") == Scenes.DevTools)
+        {
+            // The makers' dev-tools scene: frames run until both tools have finished; no input is read.
+            SceneManager.LoadScene(Scenes.DevTools);
+            DevToolsDriver tools = UnityEngine.Object.FindObjectOfType<DevToolsDriver>();
+            while (!tools.finished)
+            {
+                Engine.Step();
+            }
+            Application.Quit();
+            Engine.Step();
+            return 0;
+        }
         SceneManager.LoadScene(Scenes.Boot);
         for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != Scenes.Game; i++)
         {

@@ -1,21 +1,25 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using SimpleSQL;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-// The scenes Unity would load: the boot scene (QuickLoad) and "LoadingScene", the game scene.
+// The scenes Unity would load: the boot scene (QuickLoad), "LoadingScene", the game scene, and the makers' "DevTools".
 public static class Scenes
 {
     public const string Boot = "Boot";
     public const string Game = "LoadingScene";
+    public const string DevTools = "DevTools";
 
     public static void Register()
     {
         SceneManager.Register(Boot, BuildBoot);
         SceneManager.Register(Game, BuildGame);
+        SceneManager.Register(DevTools, BuildDevTools);
     }
 
     public static void BuildBoot()
@@ -118,6 +122,35 @@ public static class Scenes
         canvasGo.SetActive(true);
     }
 
+    // The makers' dev-tools scene: ExportVoxPicture captures a gray thumbnail of every model, then FindUnPaintVoxs checks each one.
+    public static void BuildDevTools()
+    {
+        GameObject capture = New("CaptureCamera", null, typeof(Camera), typeof(CaptureStillImage), typeof(GrayScale));
+        capture.GetComponent<GrayScale>().GrayShader = Shader.Find("Hidden/GrayScale");
+        GameObject camera = New("Main Camera", null, typeof(Camera));
+        GameObject pools = New("VoxPools", null);
+        GameObject plane = Child(pools, "Plane");
+        GameObject model = New("VoxModel", null, typeof(MVVoxModel));
+        GameObject tools = New("DevTools", null, typeof(ExportVoxPicture), typeof(FindUnPaintVoxs), typeof(DevToolsDriver));
+        ExportVoxPicture export = tools.GetComponent<ExportVoxPicture>();
+        export.objPools = pools.transform;
+        export.voxModel = model.GetComponent<MVVoxModel>();
+        export.planeObject = plane;
+        export.filePath = Path.Combine(Engine.AssetsPath, "Resources", "Model");
+        export.exportPath = Application.persistentDataPath + "/gray";
+        export.isStart = true;
+        FindUnPaintVoxs finder = tools.GetComponent<FindUnPaintVoxs>();
+        finder.mCamera = camera.transform;
+        finder.mTarget = model.transform;
+        tools.GetComponent<DevToolsDriver>().export = export;
+        tools.GetComponent<DevToolsDriver>().finder = finder;
+        foreach (GameObject go in new[] { capture, camera, pools, model, tools })
+        {
+            Engine.FillPlaceholders(go);
+            go.SetActive(true);
+        }
+    }
+
     // Where an object's position shows on the screen through the main camera.
     public static Vector3 ScreenPoint(GameObject target)
     {
@@ -192,5 +225,41 @@ public static class Scenes
         RectTransform rt = Child(parent, name, typeof(RectTransform)).GetComponent<RectTransform>();
         rt.sizeDelta = size;
         return rt;
+    }
+}
+
+// Sets the dev tools going in turn: waits for ExportVoxPicture's " --finish", then runs FindUnPaintVoxs.FindVoxel on each model.
+public class DevToolsDriver : MonoBehaviour
+{
+    public ExportVoxPicture export;
+    public FindUnPaintVoxs finder;
+    public bool finished;
+    bool exported;
+
+    void OnEnable() { Debug.Logged += OnLog; }
+    void OnDisable() { Debug.Logged -= OnLog; }
+    void OnLog(string line) { exported |= line == " --finish"; }
+
+    IEnumerator Start()
+    {
+        while (!exported)
+        {
+            yield return null;
+        }
+        List<string> names = new List<string>();
+        foreach (string file in Directory.GetFiles(export.filePath))
+        {
+            if (!file.EndsWith(".meta"))
+            {
+                names.Add(Path.GetFileNameWithoutExtension(file));
+            }
+        }
+        names.Sort(StringComparer.Ordinal);
+        foreach (string name in names)
+        {
+            yield return StartCoroutine(export.voxModel.LoadVOXFile("Model/" + name));
+            yield return StartCoroutine(finder.FindVoxel(export.voxModel, name));
+        }
+        finished = true;
     }
 }

@@ -531,12 +531,13 @@ public class JobTests : GameTest
         Assert.InRange(rgb.G, 142, 146);
         Assert.Equal(255, rgb.B);
 
-        GameObject cam = Engine.Build("GrayCamera", null, typeof(Camera));
-        GrayScale gray = cam.AddComponent<GrayScale>();
-        gray.GrayShader = Shader.Find("Hidden/GrayScale");
+        // The dev-tools scene's capture camera carries the effect.
+        SceneManager.LoadScene(Scenes.DevTools);
+        GrayScale gray = CaptureStillImage.instance.GetComponent<GrayScale>();
+        Assert.Equal("Hidden/GrayScale", gray.GrayShader.name);
         gray.intensity = 2f;
         Frames(2);
-        cam.GetComponent<Camera>().Render();
+        CaptureStillImage.instance.Camera.Render();
         Assert.True(gray.enabled);
         Assert.Equal(1f, gray.intensity);
     }
@@ -544,35 +545,55 @@ public class JobTests : GameTest
     [Fact]
     public void J24_DevToolsExportGrayThumbnailsAndFindHiddenVoxels()
     {
-        Boot();
-        string models = Path.Combine(Data, "models");
+        // The test's own models folder: a solid 3x3x3 cube (centre voxel hidden) and a copy of 6001 (none hidden).
+        string shipped = Engine.AssetsPath;
+        string models = Path.Combine(Data, "Assets", "Resources", "Model");
         Directory.CreateDirectory(models);
-        foreach (string m in new[] { "6001", "6007" })
+        File.Copy(Path.Combine(shipped, "Resources", "Model", "6001.bytes"), Path.Combine(models, "6001.bytes"));
+        File.WriteAllBytes(Path.Combine(models, "cube.bytes"), Cube(3));
+        Engine.AssetsPath = Path.Combine(Data, "Assets");
+        try
         {
-            File.Copy(Path.Combine(Engine.AssetsPath, "Resources", "Model", m + ".bytes"), Path.Combine(models, m + ".bytes"));
+            SceneManager.LoadScene(Scenes.DevTools);
+            DevToolsDriver tools = UnityEngine.Object.FindObjectOfType<DevToolsDriver>();
+            for (int i = 0; i < 3000 && !tools.finished; i++) Engine.Step();
+            Assert.True(tools.finished);
         }
-        GameObject go = Engine.Build("ExportVoxPicture", null, typeof(ExportVoxPicture));
-        ExportVoxPicture export = go.GetComponent<ExportVoxPicture>();
-        export.filePath = models;
-        export.exportPath = Path.Combine(Data, "gray");
-        export.isStart = true;
-        Run(2);
-        string[] pngs = Directory.GetFiles(Data, "*.png", SearchOption.AllDirectories);
-        Assert.Contains(pngs, p => p.EndsWith("G6001.png"));
-        Assert.Contains(pngs, p => p.EndsWith("G6007.png"));
-
-        GameObject finder = Engine.Build("FindUnPaintVoxs", null, typeof(FindUnPaintVoxs));
-        MVVoxModel model = new GameObject("6007").AddComponent<MVVoxModel>();
-        var load = model.LoadVOXFile("Model/6007");
-        finder.GetComponent<FindUnPaintVoxs>().StartCoroutine(load);
-        Run(0.2f);
-        var find = finder.GetComponent<FindUnPaintVoxs>();
-        find.mTarget = model.transform;
-        find.StartCoroutine(find.FindVoxel(model, "6007"));
-        Run(15);
-        Assert.Contains(Log, l => l.Contains("This is vox is unfail : 6007, failVoxsCount : 1"));
+        finally
+        {
+            Engine.AssetsPath = shipped;
+        }
+        Assert.True(File.Exists(Path.Combine(Data, "gray", "G6001.png")));
+        Assert.True(File.Exists(Path.Combine(Data, "gray", "Gcube.png")));
+        Assert.Contains("[Error] This is vox is unfail : cube, failVoxsCount : 1", Log);
+        Assert.Contains("6001 | Finish | VoxCount : 4", Log);
+        Assert.DoesNotContain(Log, l => l.Contains("unfail : 6001"));
         Assert.True(Vox.allVox["Voxel (1, 1, 1)"].activeSelf);
         Assert.False(Vox.allVox["Voxel (0, 0, 0)"].activeSelf);
+    }
+
+    // A .vox file of a solid n x n x n cube of colour 1: "VOX " 150, MAIN with children SIZE and XYZI.
+    static byte[] Cube(int n)
+    {
+        MemoryStream ms = new MemoryStream();
+        BinaryWriter w = new BinaryWriter(ms);
+        w.Write("VOX ".ToCharArray());
+        w.Write(150);
+        w.Write("MAIN".ToCharArray());
+        w.Write(0);
+        w.Write(24 + 16 + 4 * n * n * n);
+        w.Write("SIZE".ToCharArray());
+        w.Write(12);
+        w.Write(0);
+        w.Write(n); w.Write(n); w.Write(n);
+        w.Write("XYZI".ToCharArray());
+        w.Write(4 + 4 * n * n * n);
+        w.Write(0);
+        w.Write(n * n * n);
+        for (int x = 0; x < n; x++)
+            for (int y = 0; y < n; y++)
+                for (int z = 0; z < n; z++) w.Write(new byte[] { (byte)x, (byte)y, (byte)z, 1 });
+        return ms.ToArray();
     }
 
     [Fact]
