@@ -22,7 +22,7 @@ public class JobTests : GameTest
         Assert.False((bool)gdpr["agree"]);
         Assert.False((bool)gdpr["firstShow"]);
         Assert.True(UI.uiLibrary.IsShow());
-        Assert.Equal(12, Singleton<DataManager>.Instance.GetAllPics().Count);
+        Assert.Equal(18, Singleton<DataManager>.Instance.GetAllPics().Count);
         Assert.Contains("admob", Singleton<AdSdk>.Instance.adConfg.providers);
         Relaunch();
         Assert.False(Active("UIGDPRConfirmDialog(Clone)"));
@@ -32,8 +32,6 @@ public class JobTests : GameTest
     public void J2_LibraryTabsPagesScrollAndNewestBanners()
     {
         Boot();
-        Singleton<DataManager>.Instance.InsertPicDatas(Enumerable.Range(0, 15).Select(i => Row((7100 + i).ToString(), "0", "art", "t", "1", Day(-30), "1")).ToList());
-        Relaunch();
         List<string> tabs = UICategoryItem.childItems.Select(c => c.categoryName).ToList();
         Assert.Equal(new[] { "All", "popular", "animal", "kids", "food", "nature", "art", "building", "fashion", "holiday" }, tabs);
         List<RectTransform> pages = UI.uiLibrary.GetPicturesWrapperList();
@@ -41,7 +39,7 @@ public class JobTests : GameTest
         Assert.Equal(12, pages[0].GetComponentsInChildren<UIPaintImageItem>(true).Length);
         UI.uiLibrary.mScroll.verticalNormalizedPosition = 0f;
         Run(0.5f);
-        Assert.Equal(22, pages[0].GetComponentsInChildren<UIPaintImageItem>(true).Length);
+        Assert.Equal(18, pages[0].GetComponentsInChildren<UIPaintImageItem>(true).Length);
         UICategoryItem.GetItemByName("animal").OnClick();
         Run(0.5f);
         Assert.Equal("animal", UI.uiLibrary.mCurrentCategory.categoryName);
@@ -183,7 +181,7 @@ public class JobTests : GameTest
         Assert.Equal("6005", Singleton<DataLevel>.Instance.LoadLevel("6005").fileName);
         Relaunch();
         Open("6005");
-        Assert.Equal(31, Left(colour));
+        Assert.Equal(27, Left(colour));
         Assert.True(Painted(Vox.allVox[voxel.name]));
     }
 
@@ -476,7 +474,6 @@ public class JobTests : GameTest
         Assert.True(UI.uiMore.IsShow());
         Assert.Equal(2, UI.uiMore.GetComponentsInChildren<UIMoreListItem>().Length);
         for (int i = 0; i < 600 && SelfAdPlacement.Instance.GetRandomAdUnit() == null; i++) Engine.Step();
-        Singleton<DataManager>.Instance.InsertPicDatas(Enumerable.Range(0, 10).Select(i => Row((7200 + i).ToString(), "0", "art", "t", "1", Day(-30), "1")).ToList());
         Relaunch();
         WaitForSelfAds();
         Run(3);
@@ -553,7 +550,7 @@ public class JobTests : GameTest
     {
         Boot();
         List<RectTransform> pages = UI.uiLibrary.GetPicturesWrapperList();
-        Assert.Equal(new[] { "6001", "6005", "6012", "6011", "6010", "6009", "6008", "6007", "6006", "6004", "6003", "6002" }, Names(pages[0]));
+        Assert.Equal(new[] { "6001", "6005", "6018", "6017", "6016", "6015", "6014", "6013", "6012", "6011", "6010", "6009" }, Names(pages[0]));
         Assert.Equal(new[] { "6005", "6003", "6002" }, Names(pages[2]));
         Assert.Equal("#96EBF6", Singleton<DataManager>.Instance.GetBackground("6001"));
         Open("6008");
@@ -586,8 +583,18 @@ public class JobTests : GameTest
     [Fact]
     public void J24_DevToolsExportGrayThumbnailsAndFindHiddenVoxels()
     {
-        // The test's own models folder: a solid 3x3x3 cube (centre voxel hidden) and a copy of 6001 (none hidden).
+        // The shipped models: a gray thumbnail each, and no voxel that no view reaches, so every picture can be finished by taps.
+        RunDevTools();
         string shipped = Engine.AssetsPath;
+        foreach (string file in Directory.GetFiles(Path.Combine(shipped, "Resources", "Model")))
+        {
+            string name = Path.GetFileNameWithoutExtension(file);
+            Assert.True(File.Exists(Path.Combine(Data, "gray", "G" + name + ".png")));
+            Assert.Contains(Log, l => l.StartsWith(name + " | Finish"));
+        }
+        Assert.DoesNotContain(Log, l => l.Contains("unfail"));
+        Log.Clear();
+        // The test's own models folder: a solid 3x3x3 cube (centre voxel hidden) and a copy of 6001 (none hidden).
         string models = Path.Combine(Data, "Assets", "Resources", "Model");
         Directory.CreateDirectory(models);
         File.Copy(Path.Combine(shipped, "Resources", "Model", "6001.bytes"), Path.Combine(models, "6001.bytes"));
@@ -595,10 +602,7 @@ public class JobTests : GameTest
         Engine.AssetsPath = Path.Combine(Data, "Assets");
         try
         {
-            SceneManager.LoadScene(Scenes.DevTools);
-            DevToolsDriver tools = UnityEngine.Object.FindObjectOfType<DevToolsDriver>();
-            for (int i = 0; i < 3000 && !tools.finished; i++) Engine.Step();
-            Assert.True(tools.finished);
+            RunDevTools();
         }
         finally
         {
@@ -611,6 +615,15 @@ public class JobTests : GameTest
         Assert.DoesNotContain(Log, l => l.Contains("unfail : 6001"));
         Assert.True(Vox.allVox["Voxel (1, 1, 1)"].activeSelf);
         Assert.False(Vox.allVox["Voxel (0, 0, 0)"].activeSelf);
+    }
+
+    // Starts the makers' dev-tools scene, as PROGRAM_SCENE=DevTools does, and runs it until both tools have finished.
+    static void RunDevTools()
+    {
+        SceneManager.LoadScene(Scenes.DevTools);
+        DevToolsDriver tools = UnityEngine.Object.FindObjectOfType<DevToolsDriver>();
+        for (int i = 0; i < 3000 && !tools.finished; i++) Engine.Step();
+        Assert.True(tools.finished);
     }
 
     // A .vox file of a solid n x n x n cube of colour 1: "VOX " 150, MAIN with children SIZE and XYZI.
