@@ -81,7 +81,7 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 
         float currentPagePos = posx - pages[currentPageIndex];
 
-        if (CanMove(currentPagePos))
+        if (eventData != null && CanMove(currentPagePos))
         {
             if (currentPagePos > 0)
             {
@@ -176,6 +176,10 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     {
         rect = this.transform.GetComponent<ScrollRect>();
         UpdatePages();//先更新
+        if (pages.Count == 0)
+        {
+            return;
+        }
         if (index >= pages.Count)
         {
             index = pages.Count - 1;

@@ -102,6 +102,7 @@ public class UIBannerItem : MonoBehaviour
                 yield return null;
             }
             mBg.texture = www.texture;
+            www.Dispose();
         }
         else
         {

@@ -556,7 +556,7 @@ public class UIDialog : XMGameObject {
 
     public virtual int GetAnimationClipsLength(Animation anim)
     {
-        int index = -1;
+        int index = 0;
         foreach (AnimationState item in anim)
         {
             index++;

@@ -205,6 +205,7 @@ public class UIPaintImageItem : MonoBehaviour
                     yield return null;
                 }
                 texture = www.texture;
+                www.Dispose();
             }
             else //从本地资源得到
             {
@@ -255,6 +256,7 @@ public class UIPaintImageItem : MonoBehaviour
                     yield return null;
                 }
                 mLevelTexture = www.texture;
+                www.Dispose();
                 yield break;
             }
         }

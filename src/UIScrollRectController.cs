@@ -137,6 +137,9 @@ public class UIScrollRectController : MonoBehaviour, IEndDragHandler, IBeginDrag
 			pages [i].anchoredPosition = new Vector2 ((pageSample.sizeDelta.x + pageSpace) * i + eageSpace, 0);
 		}
 		SetPageNum (pageNum - 1);
+		if(currentPageIndex>=pageNum && pageNum>0){
+			LocateTargetHorizontalItem (currentPageIndex, 0, false);
+		}
 		UpdateTitlesAndToggles ();
 	}
 

@@ -266,7 +266,15 @@ public class JobTests : GameTest
         Assert.True(Active("UITimeOut(Clone)"));
         Send("UITimeOut(Clone)", "ClickOK");
         Run(1);
+        Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+        UIScrollRectController carousel = UI.uiLibrary.mBannerScrollController;
+        carousel.LocateTargetHorizontalItem(2, 0, false);
+        Tile(UI.uiLibrary, "6004").OnClick();
+        Run(1.5f);
         MakeVip();
+        Engine.FindActive("UIPay(Clone)").GetComponent<UIPay>().DoClose();
+        Run(1);
+        Assert.Contains(carousel.toggleSample.transform.parent.Cast<Transform>(), t => t.gameObject.activeSelf && t.GetChild(0).gameObject.activeSelf);
         Tile(UI.uiLibrary, "6004").OnClick();
         Run(2);
         Assert.True(Game.IsShow());

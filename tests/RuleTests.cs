@@ -5,6 +5,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using SimpleSQL;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The rules the jobs rest on, related cases grouped.
@@ -243,6 +244,31 @@ public class RuleTests : GameTest
         Run(0.2f);
         Assert.False(lib.IsShow());
         Assert.Same(UI.uiMyWorks, UI.mCurrentTopDialog);
+    }
+
+    [Fact]
+    public void ScrollPage_StartsWithoutPagesAndAPageShownLaterMovesNoPage()
+    {
+        GameObject go = new GameObject("pages", typeof(ScrollRect), typeof(ScrollPage));
+        ScrollRect rect = go.GetComponent<ScrollRect>();
+        rect.content = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
+        GameObject[] children = Enumerable.Range(0, 4).Select(i => new GameObject("page" + i)).ToArray();
+        foreach (GameObject child in children) child.SetActive(false);
+        foreach (GameObject child in children) child.transform.SetParent(rect.content, false);
+        ScrollPage pager = go.GetComponent<ScrollPage>();
+        pager.ui_Toggle = Enumerable.Range(0, 4).Select(i => new GameObject("toggle" + i)).ToArray();
+        int moves = 0;
+        pager.mNextPageCallback = () => moves++;
+        pager.mLastPageCallback = () => moves++;
+        Run(0.5f);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+        for (int i = 0; i < 3; i++) children[i].SetActive(true);
+        pager.SetCurrentPage(1);
+        Run(1);
+        children[3].SetActive(true);
+        Run(1);
+        Assert.Equal(0, moves);
+        Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
     }
 
     [Fact]
