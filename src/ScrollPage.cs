@@ -202,7 +202,7 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
             }
         }
 
-        if (currentPageIndex == pages.Count - 1)
+        if (currentPageIndex >= pages.Count - 1)
         {
             return false;
         }

@@ -262,6 +262,7 @@ public class RuleTests : GameTest
         pager.mLastPageCallback = () => moves++;
         Run(0.5f);
         Assert.DoesNotContain(Log, l => l.StartsWith("[Exception]"));
+        Assert.False(pager.NextPage());
         for (int i = 0; i < 3; i++) children[i].SetActive(true);
         pager.SetCurrentPage(1);
         Run(1);
