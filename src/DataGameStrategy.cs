@@ -81,7 +81,7 @@ public class DataGameStrategy : Singleton<DataGameStrategy>
             {
                 mStep = int.Parse(config.Value);
             }
-            else if(config.Key == "shoot_delay=")
+            else if(config.Key == "shoot_delay")
             {
                 string[] delayConfig = config.Value.Split('/');
                 if (delayConfig.Length == 3)
@@ -98,6 +98,11 @@ public class DataGameStrategy : Singleton<DataGameStrategy>
             delay = 1.5f;
             minDelay = 0.5f;
             incDelay = -0.1f;
+        }
+
+        if(mStep == 0)
+        {
+            mStep = 10;
         }
 
 

@@ -665,6 +665,24 @@ public class JobTests : GameTest
         Strategy s = Singleton<DataGameStrategy>.Instance.GetStrategyByScore(0);
         Assert.Equal(5, s.balls.Count);
         Assert.Equal(3, s.shoots.Count);
+        // Online options with a shoot delay and no score step: the delay is read, and ramps once per 10 points (the default step).
+        string remote = RemoteSettings.ConfigFile, opts = Path.Combine(Data, "opts.json");
+        File.WriteAllText(opts, "{\"game_start_opts\": \"shoot_delay=2/1/-0.5\"}");
+        RemoteSettings.SetConfigFile(opts);
+        try
+        {
+            DataGameStrategy strategy = Singleton<DataGameStrategy>.Instance;
+            strategy.ResetAllData();
+            strategy.GetStrategyByScore(0);
+            strategy.GetStrategyByScore(5);
+            Assert.Equal(2f, strategy.delay);
+            strategy.GetStrategyByScore(10);
+            Assert.Equal(1.5f, strategy.delay);
+        }
+        finally
+        {
+            RemoteSettings.SetConfigFile(remote);
+        }
         Relaunch();
         Assert.Equal(5, Singleton<DataUser>.Instance.GetDataUser().coins);
         Assert.Equal(40, Singleton<DataUser>.Instance.GetDataUser().bestScore);
