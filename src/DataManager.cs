@@ -245,10 +245,10 @@ public class DataManager : Singleton<DataManager>
 
         TimeSpan timeFromObj;
 
-        // This day boundary uses local time, not UTC.
-        timeFromObj = DateTime.Now.Date - utcOriginDt;
+        // The day boundary is today's UTC midnight, as in the other queries.
+        timeFromObj = DateTime.UtcNow.Date - utcOriginDt;
 
-        TimeSpan timeFromObj2 = DateTime.Now - utcOriginDt;
+        TimeSpan timeFromObj2 = DateTime.UtcNow - utcOriginDt;
 
         int time = (int)timeFromObj.TotalSeconds;
 
@@ -263,7 +263,7 @@ public class DataManager : Singleton<DataManager>
         }
 
         Debug.Log(string.Format("SELECT * FROM DataPics WHERE DataPics.timestamp >= {0} AND DataPics.timestamp <= {1} ORDER BY timestamp DESC, pic_id DESC", time, utcTimeNow));
-        // Pictures from local midnight up to now. Rows with later timestamps are left out of every
+        // Pictures from UTC midnight up to now. Rows with later timestamps are left out of every
         // list.
         List<DataPics> datas1 = dbManager.Query<DataPics>(
             "SELECT * FROM DataPics WHERE DataPics.timestamp >= ? AND DataPics.timestamp <= ? ORDER BY timestamp DESC, pic_id DESC", time, utcTimeNow);

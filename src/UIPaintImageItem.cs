@@ -266,9 +266,9 @@ public class UIPaintImageItem : MonoBehaviour
 
         DateTime d1 = new DateTime(1970, 1, 1);
         TimeSpan t1;
-        DateTime d2 = DateTime.Now;
+        DateTime d2 = DateTime.UtcNow;
         t1 = (d2.Date - d1);
-        TimeSpan t2 = DateTime.Now - d1;
+        TimeSpan t2 = DateTime.UtcNow - d1;
 
         int startToday = (int)t1.TotalSeconds;
         int now = (int)t2.TotalSeconds;

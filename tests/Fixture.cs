@@ -222,7 +222,7 @@ public abstract class GameTest : IDisposable
 
     // ---- catalogue rows with dates relative to now ----
 
-    protected static string Day(int daysFromToday) { return DateTime.Now.Date.AddDays(daysFromToday).ToString("yyyyMMdd"); }
+    protected static string Day(int daysFromToday) { return DateTime.UtcNow.Date.AddDays(daysFromToday).ToString("yyyyMMdd"); }
 
     protected static List<string> Row(params string[] cells) { return cells.ToList(); }
 }

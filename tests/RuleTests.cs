@@ -70,6 +70,20 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { false, true, true, false }, all.Select(p => p.is_promo));
         Singleton<WatchDog>.Instance.ForceSetNoDog();
         Assert.Equal(new[] { "201", "206", "204", "203", "205" }, Ids(dm.GetAllPics()));
+        // A picture dated an hour ahead of UTC stays out of every list on a device east of UTC too.
+        dm.InsertPicDatas(new List<List<string>> { Row("207", "0", "a", "t", "1", DateTime.UtcNow.AddHours(1).ToString("yyyyMMdd HH:mm"), "1") });
+        string tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.DoesNotContain("207", Ids(dm.GetAllPics()));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
