@@ -313,11 +313,11 @@ public class PixelTool : Singleton<PixelTool>
         }
         int size = (int)Mathf.Floor(origin.width / num);
 
-        // Fills num*num pixels, which matches a square origin of width num*size.
+        // Fills num*num pixels from the bottom num*size rows; a taller origin's upper rows are left out.
         Texture2D res = new Texture2D(num, num, TextureFormat.RGBA32, false);
         Color32[] pixels = new Color32[num * num];
         int count = 0;
-        for (int i = 0; i < originPixels.Length; i++)
+        for (int i = 0; i < originPixels.Length && count < pixels.Length; i++)
         {
             // Keeps only the first pixel of each size x size block without averaging. With width
             // 100 and size 4, index 513 maps to corner 412.

@@ -332,6 +332,9 @@ public class RuleTests : GameTest
         Assert.Equal(3, mosaic.width);
         Color32[] m = mosaic.GetPixels32();
         Assert.Equal(new[] { px[0], px[2], px[4], px[12], px[14], px[16], px[24], px[26], px[28] }, m);
+        Texture2D tall = new Texture2D(6, 9);
+        tall.SetPixels32(px.Concat(px.Take(18)).ToArray());
+        Assert.Equal(m, tool.MakeMosaic(tall, 4).GetPixels32());
         Color32 gray = tool.MakePixel(src, true).GetPixels32()[35];
         byte g = (byte)(px[35].r * 0.2126f + px[35].g * 0.7152f + px[35].b * 0.0722f);
         Assert.Equal(new Color32(g, g, g, 229), gray);
