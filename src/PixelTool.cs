@@ -409,8 +409,8 @@ public class PixelTool : Singleton<PixelTool>
         }
         public int CompareTo(ColorDiff obj)
         {
-            // Never returns 0. Ascending diff order is all the merge loop relies on.
-            return diff - obj.diff <= 0 ? -1 : 1;
+            // Ascending diff order is all the merge loop relies on.
+            return diff.CompareTo(obj.diff);
         }
     }
 }
