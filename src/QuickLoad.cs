@@ -48,6 +48,7 @@ public class QuickLoad : MonoBehaviour
                 UpdateUI(showProgress);
                 yield return new WaitForEndOfFrame();
             }
+            yield return null;
         }
 
         while (showProgress < toProgress)
