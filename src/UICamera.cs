@@ -351,9 +351,14 @@ public class UICamera : UIDialog
                     Vector2 offset = new Vector2((originTexture.width - minSide) / 2, (originTexture.height - minSide) / 2);
                     if (mCurrentTexture == null || (mCurrentTexture != null && mCurrentTexture.width != minSide))
                     {
+                        if (mCurrentTexture != null)
+                        {
+                            Destroy(mCurrentTexture);
+                        }
                         mCurrentTexture = new Texture2D(minSide, minSide, TextureFormat.RGBA32, false);
                     }
                     mCurrentTexture.SetPixels(originTexture.GetPixels((int)offset.x, (int)offset.y, minSide, minSide));
+                    Destroy(originTexture);
                     mCurrentTexture.Apply();
                     mImage.transform.localEulerAngles = Vector3.zero;
                     mImage.texture = Singleton<PixelTool>.Instance.MakePixel(

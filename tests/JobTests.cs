@@ -372,10 +372,12 @@ public class JobTests : GameTest
         camera = UI.canvas.GetComponentInChildren<UICamera>(true);
         UI.uiImport.JumpTo(camera);
         Run(2);
+        Texture2D square = (Texture2D)typeof(UICamera).GetField("mCurrentTexture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(camera);
         camera.ImprotPhoto();
         Run(1);
         Assert.True(camera.mConfirm.activeSelf);
         Assert.NotNull(camera.mImage.texture);
+        Assert.True(square == null, "the camera's 160 x 160 square is released when the 64 x 64 pick replaces it");
     }
 
     [Fact]
