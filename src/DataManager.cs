@@ -212,10 +212,11 @@ public class DataManager : Singleton<DataManager>
             time - 86400
         );
 
-        // Promoted pictures are removed from the older list so each appears once, in its promoted
-        // slot. Only the first match is removed, which is enough because of the DISTINCT.
+        // Promoted pictures are removed from yesterday's and the older lists so each appears once,
+        // in its promoted slot. Only the first older match is removed, which is enough because of the DISTINCT.
         for (int i = 0; i < datas2.Count; i ++)
         {
+            datas1.RemoveAll(p => p.pic_id == datas2[i].pic_id);
             for (int j = 0; j < datas3.Count; j ++)
             {
                 if (datas3[j].pic_id == datas2[i].pic_id)
