@@ -32,7 +32,7 @@ public class Loading : MonoBehaviour
             WWW www = new WWW(streamingPath + "/" + tempFileName + ".vox");
             yield return www;
 
-            if(!File.Exists(persistentPath + "/" + tempFileName + ".vox"))
+            if(!File.Exists(Application.persistentDataPath + "/" + fileName + "/" + tempFileName + ".vox"))
                 File.WriteAllBytes(Application.persistentDataPath + "/" + fileName + "/" + tempFileName + ".vox", www.bytes);
             www.Dispose();
         }
