@@ -116,7 +116,7 @@ public class UI3DGame : UIDialog
     bool isStartCount = false;
     bool isBucketPainting = false;
     private bool isPlayFireWork = false;
-    bool isDragPainting = true;
+    bool isDragPainting = false;
     bool isPlayInitAnim = false;
     private FingerState mFingerState = FingerState.idle;
     Ray mRay;
@@ -564,7 +564,7 @@ public class UI3DGame : UIDialog
     public void CloseAllTips()
     {
         mArtistModeTips.SetActive(false);
-        mPaintModeTips.SetActive(true);
+        mPaintModeTips.SetActive(false);
     }
 
     public void ShowMode(Callback afterCallback = null)
@@ -855,9 +855,12 @@ public class UI3DGame : UIDialog
             UIControl.gUIControl.ShowTipSave(true, null);
         }
         Singleton<AdSdk>.Instance.UmengOnEvent("picture_save", UIControl.gUIControl.mCurrentDataLevel.fileName);
-        using (AndroidJavaClass jc = new AndroidJavaClass("com.dallerix.draw.PixelColor3D.util.CommunicateWithRemote"))
+        if (Application.platform == RuntimePlatform.Android)
         {
-            jc.CallStatic("savedPicture");
+            using (AndroidJavaClass jc = new AndroidJavaClass("com.dallerix.draw.PixelColor3D.util.CommunicateWithRemote"))
+            {
+                jc.CallStatic("savedPicture");
+            }
         }
     }
 
@@ -914,7 +917,7 @@ public class UI3DGame : UIDialog
         screenShot.ReadPixels(readRect, 0, 0);
         screenShot.Apply();
         DateTime now = System.DateTime.Now;
-        string fileName = string.Format("camera_image{0}{1}{2}{3}{4}{5}", now.Year, now.Month, now.Day, now.Hour, now.Minute,now.Second);
+        string fileName = string.Format("camera_image{0}{1:00}{2:00}{3:00}{4:00}{5:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute,now.Second);
         bool result = false;
         if (Application.platform == RuntimePlatform.Android)
         {
@@ -930,9 +933,11 @@ public class UI3DGame : UIDialog
                 {
                     Singleton<AdSdk>.Instance.UmengOnEvent("permission_accept", "WRITE_EXTERNAL_STORAGE");
                     GallerySaver.SavePictureToGallery(screenShot.EncodeToPNG(), fileName);
+                    Destroy(screenShot);
                     UIControl.gUIControl.ShowTipSave(true, null);
                 }, () => {
                     Singleton<AdSdk>.Instance.UmengOnEvent("permission_reject", "WRITE_EXTERNAL_STORAGE");
+                    Destroy(screenShot);
                     UIControl.gUIControl.ShowTipSave(false, null);
                 });
             }
@@ -944,6 +949,7 @@ public class UI3DGame : UIDialog
         }
         if(result)
         {
+            Destroy(screenShot);
             UIControl.gUIControl.ShowTipSave(true, null);
         }
 

@@ -151,7 +151,7 @@ public class UICamera : UIDialog
                 name = "camera";
             }
             DateTime now = DateTime.Now;
-            string n = string.Format(name + "_image{0}{1}{2}{3}{4}{5}",
+            string n = string.Format(name + "_image{0}{1:00}{2:00}{3:00}{4:00}{5:00}",
                 now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
             SavePhoto(n, rotationTexture);
             Singleton<DataLevel>.Instance.CreateDataLevel(n, 0, false);
