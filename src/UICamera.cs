@@ -151,7 +151,7 @@ public class UICamera : UIDialog
                 name = "camera";
             }
             DateTime now = DateTime.Now;
-            string n = string.Format(name + "_image{0}{1}{2}{3}{4}{5}",
+            string n = string.Format(name + "_image{0}{1:00}{2:00}{3:00}{4:00}{5:00}",
                 now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
             SavePhoto(n, rotationTexture);
             Singleton<DataLevel>.Instance.CreateDataLevel(n, 0, false);
@@ -351,9 +351,14 @@ public class UICamera : UIDialog
                     Vector2 offset = new Vector2((originTexture.width - minSide) / 2, (originTexture.height - minSide) / 2);
                     if (mCurrentTexture == null || (mCurrentTexture != null && mCurrentTexture.width != minSide))
                     {
+                        if (mCurrentTexture != null)
+                        {
+                            Destroy(mCurrentTexture);
+                        }
                         mCurrentTexture = new Texture2D(minSide, minSide, TextureFormat.RGBA32, false);
                     }
                     mCurrentTexture.SetPixels(originTexture.GetPixels((int)offset.x, (int)offset.y, minSide, minSide));
+                    Destroy(originTexture);
                     mCurrentTexture.Apply();
                     mImage.transform.localEulerAngles = Vector3.zero;
                     mImage.texture = Singleton<PixelTool>.Instance.MakePixel(

@@ -380,10 +380,12 @@ public class JobTests : GameTest
         camera = UI.canvas.GetComponentInChildren<UICamera>(true);
         UI.uiImport.JumpTo(camera);
         Run(2);
+        Texture2D square = (Texture2D)typeof(UICamera).GetField("mCurrentTexture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(camera);
         camera.ImprotPhoto();
         Run(1);
         Assert.True(camera.mConfirm.activeSelf);
         Assert.NotNull(camera.mImage.texture);
+        Assert.True(square == null, "the camera's 160 x 160 square is released when the 64 x 64 pick replaces it");
     }
 
     [Fact]
@@ -673,6 +675,24 @@ public class JobTests : GameTest
         Strategy s = Singleton<DataGameStrategy>.Instance.GetStrategyByScore(0);
         Assert.Equal(5, s.balls.Count);
         Assert.Equal(3, s.shoots.Count);
+        // Online options with a shoot delay and no score step: the delay is read, and ramps once per 10 points (the default step).
+        string remote = RemoteSettings.ConfigFile, opts = Path.Combine(Data, "opts.json");
+        File.WriteAllText(opts, "{\"game_start_opts\": \"shoot_delay=2/1/-0.5\"}");
+        RemoteSettings.SetConfigFile(opts);
+        try
+        {
+            DataGameStrategy strategy = Singleton<DataGameStrategy>.Instance;
+            strategy.ResetAllData();
+            strategy.GetStrategyByScore(0);
+            strategy.GetStrategyByScore(5);
+            Assert.Equal(2f, strategy.delay);
+            strategy.GetStrategyByScore(10);
+            Assert.Equal(1.5f, strategy.delay);
+        }
+        finally
+        {
+            RemoteSettings.SetConfigFile(remote);
+        }
         Relaunch();
         Assert.Equal(5, Singleton<DataUser>.Instance.GetDataUser().coins);
         Assert.Equal(40, Singleton<DataUser>.Instance.GetDataUser().bestScore);

@@ -71,6 +71,20 @@ public class RuleTests : GameTest
         Assert.Equal(new[] { false, true, true, false }, all.Select(p => p.is_promo));
         Singleton<WatchDog>.Instance.ForceSetNoDog();
         Assert.Equal(new[] { "201", "206", "204", "203", "205" }, Ids(dm.GetAllPics()));
+        // A picture dated an hour ahead of UTC stays out of every list on a device east of UTC too.
+        dm.InsertPicDatas(new List<List<string>> { Row("207", "0", "a", "t", "1", DateTime.UtcNow.AddHours(1).ToString("yyyyMMdd HH:mm"), "1") });
+        string tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.DoesNotContain("207", Ids(dm.GetAllPics()));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
@@ -345,6 +359,9 @@ public class RuleTests : GameTest
         Assert.Equal(3, mosaic.width);
         Color32[] m = mosaic.GetPixels32();
         Assert.Equal(new[] { px[0], px[2], px[4], px[12], px[14], px[16], px[24], px[26], px[28] }, m);
+        Texture2D tall = new Texture2D(6, 9);
+        tall.SetPixels32(px.Concat(px.Take(18)).ToArray());
+        Assert.Equal(m, tool.MakeMosaic(tall, 4).GetPixels32());
         Color32 gray = tool.MakePixel(src, true).GetPixels32()[35];
         byte g = (byte)(px[35].r * 0.2126f + px[35].g * 0.7152f + px[35].b * 0.0722f);
         Assert.Equal(new Color32(g, g, g, 229), gray);
