@@ -108,7 +108,7 @@ public class AdAdmob : AdBase
         {
             Debug.Log("AdSdk Admob interstitial OnAdClosed");
             interstitialLoaded = false;
-            interstitial.LoadAd(CreateAdRequest());
+            RequestInterstitial();
             SafeCallback(AdBase.AdEvent.interstitial_closed);
         };
 
@@ -176,6 +176,7 @@ public class AdAdmob : AdBase
                 SafeCallback(AdBase.AdEvent.rewardvideo_finished);
                 getReward = false;
             }
+            rewardBasedVideo.LoadAd(CreateAdRequest(), idVideo);
         };
         rewardBasedVideo.LoadAd(CreateAdRequest(), idVideo);
     }

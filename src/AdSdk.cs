@@ -356,14 +356,13 @@ public class AdSdk : Singleton<AdSdk>
     Callback rewardedVideoFinishCallback = null;
     public void ShowRewardedVideo(Callback videoFinishCallback = null)
     {
-        if(PopVideoTimes <= adConfg.showVideoTimes)
+        if(adConfg != null && PopVideoTimes <= adConfg.showVideoTimes)
         {
             this.rewardedVideoFinishCallback = videoFinishCallback;
             PopVideoTimes++;
             using (AndroidJavaClass ajc = new AndroidJavaClass("com.dallerix.draw.PixelColor3D.util.CommunicateWithRemote"))
             {
                 ajc.CallStatic("showRewardedVideo", true);
-                Messenger.Broadcast(MESSAGE_REWARDED_VIDEO_COMPLETE);
             }
         }
         else

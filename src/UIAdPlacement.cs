@@ -59,7 +59,9 @@ public class UIAdPlacement : MonoBehaviour
 				{
 					yield return null;
 				}
+				Destroy(mImage.texture);
 				mImage.texture = www.texture;
+				www.Dispose();
 
 				(mImage.texture as Texture2D).filterMode = FilterMode.Point;
 
@@ -107,7 +109,7 @@ public class UIAdPlacement : MonoBehaviour
 	{
 		Debug.Log("SelfAdPlacement: open url: " + marketUrl);
 		Application.OpenURL(marketUrl);
-		Singleton<AdSdk>.Instance.UmengOnEvent("ad_native_click", mCurrentAsset.assetName + "_" + adData.id);
+		Singleton<AdSdk>.Instance.UmengOnEvent("ad_native_click", mCurrentAsset?.assetName + "_" + adData.id);
 		if (itemSize == SelfAdPlacementSize.SIZE_ITEM)
 		{
 			ReplaceData();

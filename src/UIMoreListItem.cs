@@ -84,11 +84,14 @@ public class UIMoreListItem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ShowState must have run first, or mRewardsave is null.
+	/// A row that ShowState has not reached yet has no reward save and is left as it is.
 	/// </summary>
 	public void RefreshState()
 	{
-		ShowState(this.mRewardsave);
+		if (mRewardsave != null)
+		{
+			ShowState(this.mRewardsave);
+		}
 	}
 
 	public int GetPriority()

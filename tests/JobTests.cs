@@ -216,9 +216,13 @@ public class JobTests : GameTest
     [Fact]
     public void J9_VideoPictureUnlocksAfterRewardedVideo()
     {
+        int completes = 0;
+        Messenger.AddListener(AdSdk.MESSAGE_REWARDED_VIDEO_COMPLETE, () => completes++);
         Boot();
         Tile(UI.uiLibrary, "6003").OnClick();
+        Assert.Equal(0, completes);
         Run(1);
+        Assert.Contains(Log.SkipWhile(l => !l.Contains("rewardvideo OnAdClosed")), l => l.Contains("RewardBasedVideoAd.LoadAd"));
         Assert.False(Game.IsShow());
         Assert.True(Active("UIUnlock(Clone)"));
         Send("UIUnlock(Clone)", "ClickOK");
@@ -232,6 +236,9 @@ public class JobTests : GameTest
         Back();
         Run(2);
         Assert.False(Tile(UI.uiLibrary, "6003").mVideo.activeSelf);
+        UI.uiLibrary.ShowMyWorks();
+        Run(1);
+        Assert.Equal(1, completes);
     }
 
     [Fact]
@@ -470,7 +477,10 @@ public class JobTests : GameTest
         Assert.NotNull(Singleton<SelfAd>.Instance.GetAvaiableAd("quit", true));
         Assert.Equal(2, Singleton<AdRewardBoard>.Instance.GetAdRewardList().Count);
         UI.ShowMore();
+        Engine.Pause(true);
+        Engine.Pause(false);
         Run(1);
+        Assert.DoesNotContain(Log, l => l.Contains("NullReferenceException"));
         Assert.True(UI.uiMore.IsShow());
         Assert.Equal(2, UI.uiMore.GetComponentsInChildren<UIMoreListItem>().Length);
         for (int i = 0; i < 600 && SelfAdPlacement.Instance.GetRandomAdUnit() == null; i++) Engine.Step();
@@ -480,7 +490,9 @@ public class JobTests : GameTest
         Assert.Single(UI.uiLibrary.mBannerScrollController.GetComponentsInChildren<UIAdPlacement>(true));
         UI.uiLibrary.mScroll.verticalNormalizedPosition = 0f;
         Run(1);
-        Assert.Single(UI.uiLibrary.GetPicturesWrapperList()[0].GetComponentsInChildren<UIAdPlacement>());
+        UIAdPlacement item = UI.uiLibrary.GetPicturesWrapperList()[0].GetComponentsInChildren<UIAdPlacement>().Single();
+        File.Delete(item.adData.GetAdAsset(SelfAdPlacement.Instance.ToString(), SelfAdPlacementSize.SIZE_ITEM).texutre);
+        UIAdPlacement.Create(item.transform.parent, SelfAdPlacementSize.SIZE_ITEM, item.adData).OnClick();
     }
 
     [Fact]
