@@ -28,14 +28,14 @@ public class AdVungle : AdBase {
         SafeCallback(AdEvent.rewardvideo_finished);
       }
     };
-    // Any placement other than the interstitial is reported as a video load. adPlayable is not
-    // checked, so true and false both fire the loaded event.
+    // Any placement other than the interstitial is reported as a video load. Only a change to
+    // playable fires the loaded event.
     Vungle.adPlayableEvent += (placementID, adPlayable) => {
       var subDatetime = System.DateTime.Now - datetime;
-      if (placementID == idInterstitail) {
+      if (adPlayable && placementID == idInterstitail) {
         DebugLog ("request interstitial sec: " + subDatetime.TotalSeconds);
         SafeCallback(AdEvent.interstitial_loaded);
-      } else {
+      } else if (adPlayable) {
         DebugLog ("request video sec: " + subDatetime.TotalSeconds);
 	
         SafeCallback(AdEvent.rewardvideo_loaded);

@@ -108,9 +108,9 @@ public class AssetDownloader : Singleton<AssetDownloader>
               c(resp.DataAsText);
             }
           } else {
-            // The file is named by the MD5 of the URI, the same scheme IsAssetCached and
+            // The file is named by the MD5 of the URL text, the same scheme IsAssetCached and
             // GetCachedAssetFilePath use.
-            var hashFile = SolviVex.Utils.Md5Sum(req.Uri.ToString());
+            var hashFile = SolviVex.Utils.Md5Sum(currentTask.url);
             var localPath = Application.persistentDataPath + "/" + hashFile;
             SolviVex.Utils.CreateFile(localPath, resp.Data);
 

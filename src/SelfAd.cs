@@ -39,9 +39,9 @@ public class SelfAd : Singleton<SelfAd> {
 		JsonSelfAd json = JsonConvert.DeserializeObject<JsonSelfAd>(content);
 
 		//fetch all app picture and download
-		foreach(JsonSelfAdJsonApp appConf in json.app)
+		foreach(JsonSelfAdJsonApp appConf in json.app ?? new List<JsonSelfAdJsonApp>())
 		{
-			if(Singleton<PackageService>.Instance.IsPackageInstalled(appConf.id))
+			if(appConf.lanscape_pic == null || Singleton<PackageService>.Instance.IsPackageInstalled(appConf.id))
 				continue;
 			foreach(var pic in appConf.lanscape_pic)
 			{

@@ -72,10 +72,12 @@ public class SelfAdInterstitial : UIFloatDialog
                 yield return null;
             }
             Debug.Log("OnSetTexture www.error = " + www.error);
-            if (string.IsNullOrEmpty(www.error) && www.texture != null)
+            Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (texture != null)
             {
-                this.uiAdImage.texture = www.texture;
+                this.uiAdImage.texture = texture;
             } 
+            www.Dispose();
         }
 
         this.OnSetTextureFinish();

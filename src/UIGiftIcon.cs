@@ -60,7 +60,8 @@ public class UIGiftIcon : MonoBehaviour
                 {
                     Singleton<AdSdk>.Instance.ShowSelfAd(iconData);
                     // After a click, the button is refilled straight away, so it can show another
-                    // promotion.
+                    // promotion; with no icon at hand, polling resumes.
+                    hasShow = false;
                     UpdateGiftIcon();
                 });
                 uiGiftGo.SetActive(true);
