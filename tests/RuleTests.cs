@@ -267,8 +267,11 @@ public class RuleTests : GameTest
         ScrollRect rect = go.GetComponent<ScrollRect>();
         rect.content = new GameObject("content", typeof(RectTransform)).GetComponent<RectTransform>();
         GameObject[] children = Enumerable.Range(0, 4).Select(i => new GameObject("page" + i)).ToArray();
-        foreach (GameObject child in children) child.SetActive(false);
-        foreach (GameObject child in children) child.transform.SetParent(rect.content, false);
+        foreach (GameObject child in children)
+        {
+            child.SetActive(false);
+            child.transform.SetParent(rect.content, false);
+        }
         ScrollPage pager = go.GetComponent<ScrollPage>();
         pager.ui_Toggle = Enumerable.Range(0, 4).Select(i => new GameObject("toggle" + i)).ToArray();
         int moves = 0;
