@@ -81,6 +81,11 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 				this.mScrollRect.content = this.verticalScrollAreas[this.currentPagePositionsIndex];
 				this.mScrollRect.vertical = true;
 			}
+			else
+			{
+				this.mScrollRect.content = this.horizontalScrollArea;
+				this.mScrollRect.horizontal = true;
+			}
 			if (this.mScrollRect.content != null)
 			{
 				this.mScrollRect.enabled = true;

@@ -144,7 +144,7 @@ public class UIScrollRectController : MonoBehaviour, IEndDragHandler, IBeginDrag
 	}
 
 	public RectTransform AddPage(){
-		return AddPage (pages.Count);
+		return AddPage (pageNum);
 	}
 	public RectTransform AddPage( int index){
 		GameObject pageObj = Instantiate(pageSample.gameObject,pageSample.parent) as GameObject;

@@ -27,6 +27,9 @@ public class UITipGetGift : UIFloatDialog
 		onClickCallback = cb;
 	}
 	public void OKBtn(){
+		if(onClickCallback!=null){
+			onClickCallback();
+		}
 		Close (true);
 	}
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -43,6 +44,16 @@ public class JobTests : GameTest
         UICategoryItem.GetItemByName("animal").OnClick();
         Run(0.5f);
         Assert.Equal("animal", UI.uiLibrary.mCurrentCategory.categoryName);
+        // A swipe to the left moves to the next page.
+        UILibraryScrollControl swipe = UI.uiLibrary.mScroll.GetComponent<UILibraryScrollControl>();
+        Input.SetTouches(new Touch { position = new Vector2(600, 600) });
+        swipe.OnBeginDrag(new PointerEventData(null));
+        Input.SetTouches(new Touch { position = new Vector2(200, 610) });
+        swipe.OnDrag(new PointerEventData(null) { delta = new Vector2(-400, 10) });
+        Input.ClearTouches();
+        swipe.OnEndDrag(new PointerEventData(null));
+        Run(0.5f);
+        Assert.Equal("kids", UI.uiLibrary.mCurrentCategory.categoryName);
         List<string> titles = UI.uiLibrary.GetComponentsInChildren<UIBannerItem>().Select(b => b.mBgTitle.text).ToList();
         Assert.Equal(new[] { "Animals", "VIP", "Selfie" }, titles);
     }
@@ -503,6 +514,21 @@ public class JobTests : GameTest
         UIAdPlacement item = UI.uiLibrary.GetPicturesWrapperList()[0].GetComponentsInChildren<UIAdPlacement>().Single();
         File.Delete(item.adData.GetAdAsset(SelfAdPlacement.Instance.ToString(), SelfAdPlacementSize.SIZE_ITEM).texutre);
         UIAdPlacement.Create(item.transform.parent, SelfAdPlacementSize.SIZE_ITEM, item.adData).OnClick();
+        // Without a card index the card is added after the shown banners, past the unusable banner's hidden page.
+        string remote = RemoteSettings.ConfigFile, opts = Path.Combine(Data, "opts.json");
+        File.WriteAllText(opts, File.ReadAllText(remote).Replace("card_index=1", "card_index=-1"));
+        RemoteSettings.SetConfigFile(opts);
+        try
+        {
+            Relaunch();
+            WaitForSelfAds();
+            Run(3);
+            Assert.True(UI.uiLibrary.mBannerScrollController.GetComponentInChildren<UIAdPlacement>(true).gameObject.activeInHierarchy);
+        }
+        finally
+        {
+            RemoteSettings.SetConfigFile(remote);
+        }
     }
 
     [Fact]
