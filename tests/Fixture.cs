@@ -88,6 +88,22 @@ public abstract class GameTest : IDisposable
         Boot(agreeGdpr);
     }
 
+    // Runs with the remote config file swapped for one holding that text.
+    protected void WithRemoteConfig(string text, Action run)
+    {
+        string remote = RemoteSettings.ConfigFile, file = Path.Combine(Data, "remote.json");
+        File.WriteAllText(file, text);
+        RemoteSettings.SetConfigFile(file);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            RemoteSettings.SetConfigFile(remote);
+        }
+    }
+
     protected static void SetRateAsks(int asked)
     {
         Singleton<GameSaveData>.Instance.Save("RateCtrlSaveDate", new RateController.RateCtrlSaveDate { askedRateTime = asked });

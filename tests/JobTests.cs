@@ -515,20 +515,14 @@ public class JobTests : GameTest
         File.Delete(item.adData.GetAdAsset(SelfAdPlacement.Instance.ToString(), SelfAdPlacementSize.SIZE_ITEM).texutre);
         UIAdPlacement.Create(item.transform.parent, SelfAdPlacementSize.SIZE_ITEM, item.adData).OnClick();
         // Without a card index the card is added after the shown banners, past the unusable banner's hidden page.
-        string remote = RemoteSettings.ConfigFile, opts = Path.Combine(Data, "opts.json");
-        File.WriteAllText(opts, File.ReadAllText(remote).Replace("card_index=1", "card_index=-1"));
-        RemoteSettings.SetConfigFile(opts);
-        try
+        WithRemoteConfig(File.ReadAllText(RemoteSettings.ConfigFile).Replace("card_index=1", "card_index=-1"), () =>
         {
             Relaunch();
             WaitForSelfAds();
             Run(3);
+            Assert.Equal(-1, SelfAdPlacement.Instance.cardIndex);
             Assert.True(UI.uiLibrary.mBannerScrollController.GetComponentInChildren<UIAdPlacement>(true).gameObject.activeInHierarchy);
-        }
-        finally
-        {
-            RemoteSettings.SetConfigFile(remote);
-        }
+        });
     }
 
     [Fact]
@@ -714,10 +708,7 @@ public class JobTests : GameTest
         Assert.Equal(5, s.balls.Count);
         Assert.Equal(3, s.shoots.Count);
         // Online options with a shoot delay and no score step: the delay is read, and ramps once per 10 points (the default step).
-        string remote = RemoteSettings.ConfigFile, opts = Path.Combine(Data, "opts.json");
-        File.WriteAllText(opts, "{\"game_start_opts\": \"shoot_delay=2/1/-0.5\"}");
-        RemoteSettings.SetConfigFile(opts);
-        try
+        WithRemoteConfig("{\"game_start_opts\": \"shoot_delay=2/1/-0.5\"}", () =>
         {
             DataGameStrategy strategy = Singleton<DataGameStrategy>.Instance;
             strategy.ResetAllData();
@@ -726,11 +717,7 @@ public class JobTests : GameTest
             Assert.Equal(2f, strategy.delay);
             strategy.GetStrategyByScore(10);
             Assert.Equal(1.5f, strategy.delay);
-        }
-        finally
-        {
-            RemoteSettings.SetConfigFile(remote);
-        }
+        });
         Relaunch();
         Assert.Equal(5, Singleton<DataUser>.Instance.GetDataUser().coins);
         Assert.Equal(40, Singleton<DataUser>.Instance.GetDataUser().bestScore);
