@@ -26,9 +26,9 @@ public class WatchDog : Singleton<WatchDog> {
     DateTime datetime = DateTime.Now;
     // The timestamp gives calls in different seconds different URLs, so the downloader's URL-hash
     // dedup does not merge them.
-    var url2 = url + "?req=" + Application.identifier + "&t=" + SolviVex.Utils.GetUnixTime();
+    var requestUrl = url + "?req=" + Application.identifier + "&t=" + SolviVex.Utils.GetUnixTime();
     Singleton<AssetDownloader>.Instance.DownloadContent(
-      url2,
+      requestUrl,
       0f,
       3,
       (content) => {
