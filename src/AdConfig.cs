@@ -188,9 +188,9 @@ public class AdConfig
         List<KeyValuePair<string, string>> paramList = new List<KeyValuePair<string, string>>();
         if (!string.IsNullOrEmpty(paramStr))
         {
-            string[] array = paramStr.Split(';');
+            string[] pairs = paramStr.Split(';');
 
-            foreach (string str in array)
+            foreach (string str in pairs)
             {
                 string[] kv = str.Split('=');
                 if (kv.Length == 2)
