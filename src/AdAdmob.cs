@@ -27,15 +27,15 @@ public class AdAdmob : AdBase
         //创造一个横幅寻呼机, 指定横向位置和位置在顶部
         bannerView = new BannerView(idBanner, AdSize.Banner, AdPosition.Top);
 
-        DateTime dt = DateTime.Now;
+        DateTime requestTime = DateTime.Now;
 
         bannerView.OnAdLoaded += (sender, e) =>
         {
             bannerFailedTimes = 0;
             bannerLoaded = true;
 
-            TimeSpan tt = DateTime.Now - dt;
-            DebugLog("request banner sec: " + tt.TotalSeconds);
+            TimeSpan elapsed = DateTime.Now - requestTime;
+            DebugLog("request banner sec: " + elapsed.TotalSeconds);
 
             SafeCallback(AdEvent.banner_loaded);
 
@@ -74,7 +74,7 @@ public class AdAdmob : AdBase
         }
 
         interstitial = new InterstitialAd(idInterstitail);
-        DateTime dt = DateTime.Now;
+        DateTime requestTime = DateTime.Now;
 
         interstitial.OnAdLoaded += (sender, e) =>
         {
@@ -82,8 +82,8 @@ public class AdAdmob : AdBase
             interstitialFailedTimes = 0;
             interstitialLoaded = true;
 
-            TimeSpan tt = DateTime.Now - dt;
-            DebugLog("request interstitial sec: " + tt.TotalSeconds);
+            TimeSpan elapsed = DateTime.Now - requestTime;
+            DebugLog("request interstitial sec: " + elapsed.TotalSeconds);
 
             SafeCallback(AdBase.AdEvent.interstitial_loaded);
         };
@@ -134,15 +134,15 @@ public class AdAdmob : AdBase
         }
 
         rewardBasedVideo = RewardBasedVideoAd.Instance;
-        DateTime dt = DateTime.Now;
+        DateTime requestTime = DateTime.Now;
 
         rewardBasedVideo.OnAdLoaded += (sender, e) =>
         {
             Debug.Log("AdSdk Admob rewardvideo OnAdLoaded");
             rewardVideoFailedTimes = 0;
 
-            TimeSpan tt = DateTime.Now - dt;
-            DebugLog("request video sec: " + tt.TotalSeconds);
+            TimeSpan elapsed = DateTime.Now - requestTime;
+            DebugLog("request video sec: " + elapsed.TotalSeconds);
 
             SafeCallback(AdBase.AdEvent.rewardvideo_loaded);
         };

@@ -29,7 +29,7 @@ public class AdFacebook : AdBase
         }
 
         interstitialAd = new InterstitialAd(idInterstitail);
-        DateTime dt = DateTime.Now;
+        DateTime requestTime = DateTime.Now;
         interstitialAd.Register(goParent);
 
         interstitialAd.InterstitialAdDidLoad = delegate ()
@@ -38,8 +38,8 @@ public class AdFacebook : AdBase
             interstitialFailedTimes = 0;
             interstitialLoaded = true;
 
-            TimeSpan tt = DateTime.Now - dt;
-            DebugLog("request interstitial sec: " + tt.TotalSeconds);
+            TimeSpan elapsed = DateTime.Now - requestTime;
+            DebugLog("request interstitial sec: " + elapsed.TotalSeconds);
             SafeCallback(AdBase.AdEvent.interstitial_loaded);
 
         };
