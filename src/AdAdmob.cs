@@ -122,8 +122,7 @@ public class AdAdmob : AdBase
     {
         var requestBilder = new AdRequest.Builder();
 
-        var request = requestBilder.Build();
-        return request;
+        return requestBilder.Build();
     }
 
     protected override void RequestVideo()
