@@ -46,9 +46,9 @@ public class AdSdk : Singleton<AdSdk>
     private bool mute = false;
     public void DebugFunction()
     {
-        foreach (var pad in adList)
+        foreach (var ad in adList)
         {
-            Debug.Log("AdSdk ad = " + pad + ", IsInterstitalLoaded = " + pad.IsInterstitalLoaded() + ", IsVideoLoaded = " + pad.IsVideoLoaded() + ", IsBannerLoaded = " + pad.IsBannerLoaded());
+            Debug.Log("AdSdk ad = " + ad + ", IsInterstitalLoaded = " + ad.IsInterstitalLoaded() + ", IsVideoLoaded = " + ad.IsVideoLoaded() + ", IsBannerLoaded = " + ad.IsBannerLoaded());
         }
     }
 
@@ -58,9 +58,9 @@ public class AdSdk : Singleton<AdSdk>
         if (isInited)
         {
             Debug.Log("AdSdk Already init adsdk!");
-            foreach (var pad in adList)
+            foreach (var ad in adList)
             {
-                pad.ChangeParent(go);
+                ad.ChangeParent(go);
             }
             return;
         }
@@ -75,8 +75,8 @@ public class AdSdk : Singleton<AdSdk>
             context = activity.Call<AndroidJavaObject>("getApplicationContext");
             resources = context.Call<AndroidJavaObject>("getResources");
 
-            AndroidJavaClass extra = new AndroidJavaClass("com.umeng.analytics.MobclickAgent$EScenarioType");
-            AndroidJavaObject E_UM_GAME = extra.GetStatic<AndroidJavaObject>("E_UM_GAME");
+            AndroidJavaClass scenarioTypeClass = new AndroidJavaClass("com.umeng.analytics.MobclickAgent$EScenarioType");
+            AndroidJavaObject E_UM_GAME = scenarioTypeClass.GetStatic<AndroidJavaObject>("E_UM_GAME");
 
             umengClass = new AndroidJavaClass("com.umeng.analytics.game.UMGameAgent");
             umengClass.CallStatic("setScenarioType", activity, E_UM_GAME);
