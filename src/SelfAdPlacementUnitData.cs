@@ -73,10 +73,10 @@ public class SelfAdPlacementUnitData
 		{
 			result = new SelfAdUnit();
 			result.assetName = remoteAsset.assetName;
-			string utmMediumText = string.Empty;
-			utmMediumText = "utm_source=" + UnityEngine.Application.identifier + "&utm_campaign=native," + fromAd;
-			string middleUrl_2 = System.Uri.EscapeDataString(utmMediumText);
-			result.url = this.url + "&referrer=" + middleUrl_2;
+			string referrer = string.Empty;
+			referrer = "utm_source=" + UnityEngine.Application.identifier + "&utm_campaign=native," + fromAd;
+			string escaped = System.Uri.EscapeDataString(referrer);
+			result.url = this.url + "&referrer=" + escaped;
 			result.texutre = remoteAsset.assetUrl;
 		}
         return result;

@@ -88,11 +88,11 @@ public class SelfAdUnitData
             ret = new SelfAdUnit();
             ret.assetName = selectedAsset.assetName;
 
-            string utm_byte = string.Empty;
+            string referrer = string.Empty;
             // The campaign is "assetName,fromAd". The whole string is escaped so that its & and =
             // stay inside the referrer value.
-            utm_byte = "utm_source=" + Application.identifier + "&utm_campaign=" + selectedAsset.assetName + "," + fromAd;
-            string escaped = Uri.EscapeDataString(utm_byte);
+            referrer = "utm_source=" + Application.identifier + "&utm_campaign=" + selectedAsset.assetName + "," + fromAd;
+            string escaped = Uri.EscapeDataString(referrer);
             ret.url = url + "&referrer=" + escaped;
             ret.texutre = selectedAsset.assetUrl;
         }
