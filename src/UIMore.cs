@@ -25,16 +25,16 @@ public class UIMore : UIFloatDialog
 		Singleton<AdSdk>.Instance.HideBanner();
 		// Needs an object named "Canvas". Inactive dialogs are not returned, so ones already
 		// hidden stay hidden after CloseWindow.
-		UIDialog[] objs = GameObject.Find("Canvas").GetComponentsInChildren<UIDialog>();
+		UIDialog[] activeDialogs = GameObject.Find("Canvas").GetComponentsInChildren<UIDialog>();
 		uiDialogs.Clear();
-		for (int i = 0; i < objs.Length; ++i)
+		for (int i = 0; i < activeDialogs.Length; ++i)
 		{
-			if (objs[i] == this)
+			if (activeDialogs[i] == this)
 			{
 				continue;
 			}
-			objs[i].gameObject.SetActive(false);
-			uiDialogs.Add(objs[i]);
+			activeDialogs[i].gameObject.SetActive(false);
+			uiDialogs.Add(activeDialogs[i]);
 		}
 
 		UpdateItemNum();
