@@ -30,8 +30,7 @@ public class UIMoreListItem : MonoBehaviour
 		view.transform.SetParent(parent);
 		view.transform.localPosition = Vector3.zero;
 		view.transform.localScale = Vector3.one;
-		UIMoreListItem item = view.GetComponent<UIMoreListItem>();
-		return item;
+		return view.GetComponent<UIMoreListItem>();
 	}
 
 	/// <summary>
