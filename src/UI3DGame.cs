@@ -1175,7 +1175,7 @@ public class UI3DGame : UIDialog
         byte colorIndex = voxel.colorIndex;
         if (currentColorIndex == colorIndex && currentPaintedVoxelList.IndexOf(voxel) == -1)
         {
-            Material mat = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf((int)colorIndex)];
+            Material mat = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf(colorIndex)];
             if (isPlayEffect)
             {
                 UIControl.gUIControl.ShowEffect(Shader.GetGlobalFloat("_MixValue"), voxelTransform.transform.position, mat.color);
@@ -1213,7 +1213,7 @@ public class UI3DGame : UIDialog
     {
         Renderer ren = voxelTransform.GetComponent<Renderer>();
         MVVoxel voxel = voxelTransform.GetComponent<MVVoxModelVoxel>().voxel;
-        ren.material = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf((int)voxel.colorIndex)];
+        ren.material = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf(voxel.colorIndex)];
         currentPaintedVoxelList.Add(voxel);
         MVImporter.Instance.colorCountArray[currentColorIndex]--;
     }
@@ -1699,7 +1699,7 @@ public class UI3DGame : UIDialog
                     {
                         voxelTransform.gameObject.SetActive(true);
                         Renderer ren = voxelTransform.GetComponent<Renderer>();
-                        ren.material = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf((int)voxel.colorIndex)];
+                        ren.material = MVImporter.Instance.allColorMat[MVImporter.Instance.usedPallate.IndexOf(voxel.colorIndex)];
                     }
                 }
             }
@@ -1953,8 +1953,7 @@ public class UI3DGame : UIDialog
         mainGameObject.transform.rotation = Quaternion.Euler(0, tempAngle, 0);
         CaptureStillImage.instance.Camera.fieldOfView = 20;
         CaptureStillImage.instance.transform.eulerAngles = new Vector3(tempY, 0, 0);
-        var tmp = mainGameObject.transform.position - maxDistance * 1.2f * CaptureStillImage.instance.transform.forward;
-        CaptureStillImage.instance.transform.position = tmp;
+        CaptureStillImage.instance.transform.position = mainGameObject.transform.position - maxDistance * 1.2f * CaptureStillImage.instance.transform.forward;
         autoSetTextureValue = false;
         Shader.SetGlobalFloat("_MixValue", 1);
         CaptureStillImage.instance.capturedImagedName = finalFileName + ".png";
