@@ -356,7 +356,7 @@ public class UI3DGame : UIDialog
         }
     }
 
-    public void ShowAnimation(GameObject target, AnimationClip[] targetClips, bool isClose = false, bool isEnable = false, Callback afterCallback = null)
+    public void ShowAnimation(GameObject target, AnimationClip[] targetClips, bool isClose = false, bool deactivateAfter = false, Callback afterCallback = null)
     {
         Animation mTargetAnimation = target.GetComponent<Animation>();
         if (mTargetAnimation)
@@ -373,7 +373,7 @@ public class UI3DGame : UIDialog
                     PlayLastAnimation(mTargetAnimation, targetClips, () =>
                     {
                             //最后一个动画播放完成
-                            if(isEnable)
+                            if(deactivateAfter)
                             {
                                 target.SetActive(false);
                             }
@@ -392,7 +392,7 @@ public class UI3DGame : UIDialog
                     }
                     PlayFristAnimation(mTargetAnimation, targetClips, () =>
                     {
-                        if (isEnable)
+                        if (deactivateAfter)
                         {
                             target.SetActive(false);
                         }
@@ -627,22 +627,22 @@ public class UI3DGame : UIDialog
             }
             else
             {
-                var obj = UIPaintColorButton.Create(mColorBtnParent, false, PaintColorButtonClick);
-                obj.SetState(i, voxModel.vox.palatte[colors[i]]);
-                mPaintColorBtns.Add(obj);
+                var button = UIPaintColorButton.Create(mColorBtnParent, false, PaintColorButtonClick);
+                button.SetState(i, voxModel.vox.palatte[colors[i]]);
+                mPaintColorBtns.Add(button);
             }
         }
         UpdateBtnState(0);
     }
 
-    public void SetColorFinish(int[] allColorBtns, bool playAnim = true)
+    public void SetColorFinish(int[] colorCounts, bool playAnim = true)
     {
         for (int i = 0; i < MVImporter.Instance.usedPallate.Count; i++)
         {
-            mPaintColorBtns[i].SetFinish(allColorBtns[MVImporter.Instance.usedPallate[i]] == 0, playAnim);
+            mPaintColorBtns[i].SetFinish(colorCounts[MVImporter.Instance.usedPallate[i]] == 0, playAnim);
         }
 
-        if (allColorBtns[MVImporter.Instance.usedPallate[UIControl.gUIControl.mCurrentColorIndex]] == 0)
+        if (colorCounts[MVImporter.Instance.usedPallate[UIControl.gUIControl.mCurrentColorIndex]] == 0)
         {
             for (int i = 1; i < MVImporter.Instance.usedPallate.Count; i++)
             {
@@ -651,7 +651,7 @@ public class UI3DGame : UIDialog
                 {
                     move -= MVImporter.Instance.usedPallate.Count;
                 }
-                if (allColorBtns[MVImporter.Instance.usedPallate[move]] != 0)
+                if (colorCounts[MVImporter.Instance.usedPallate[move]] != 0)
                 {
                     StartCoroutine(AutoMoveScrollRect(UIControl.gUIControl.mCurrentColorIndex, move, playAnim));
                     UpdateBtnState(move);
@@ -1259,10 +1259,10 @@ public class UI3DGame : UIDialog
         MVImporter.Instance.initMat = initMat;
         MVImporter.Instance.voxelPrefab = voxelPrefab;
 
-        GameObject obj = new GameObject();
-        obj.name = Path.GetFileNameWithoutExtension(currentFilename);
-        obj.layer = LayerMask.NameToLayer("3D");
-        voxModel = obj.AddComponent<MVVoxModel>();
+        GameObject modelObject = new GameObject();
+        modelObject.name = Path.GetFileNameWithoutExtension(currentFilename);
+        modelObject.layer = LayerMask.NameToLayer("3D");
+        voxModel = modelObject.AddComponent<MVVoxModel>();
         voxModel.voxMaterial = correctMat;
         yield return StartCoroutine(voxModel.LoadVOXFile(currentFilename));
 
@@ -1271,7 +1271,7 @@ public class UI3DGame : UIDialog
             totalVoxelCount += MVImporter.Instance.colorCountArray[i];
         }
         yield return null;
-        mainGameObject = obj;
+        mainGameObject = modelObject;
         cameraPinchZoom = mainCamera.GetComponent<TBPinchZoom>();
         AddPlane();
         yield return null;
@@ -1769,16 +1769,16 @@ public class UI3DGame : UIDialog
 
     #region Zoom and Reset
 
-    public void ResetButtonSwitch(bool flag)
+    public void ResetButtonSwitch(bool reset)
     {
-        isReset = flag;
-        mResetOn.SetActive(!flag);
-        mResetOff.SetActive(flag);
+        isReset = reset;
+        mResetOn.SetActive(!reset);
+        mResetOff.SetActive(reset);
     }
 
-    public void ResetCamera(bool flag = false)
+    public void ResetCamera(bool force = false)
     {
-        if (flag == false && isReset == true)
+        if (force == false && isReset == true)
         {
             return;
         }
