@@ -151,16 +151,16 @@ public class UICamera : UIDialog
                 name = "camera";
             }
             DateTime now = DateTime.Now;
-            string n = string.Format(name + "_image{0}{1:00}{2:00}{3:00}{4:00}{5:00}",
+            string fileName = string.Format(name + "_image{0}{1:00}{2:00}{3:00}{4:00}{5:00}",
                 now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
-            SavePhoto(n, rotationTexture);
-            Singleton<DataLevel>.Instance.CreateDataLevel(n, 0, false);
-            Singleton<DataLevel>.Instance.AddCameraWorkLevel(n);
-            Singleton<TexturePool>.Instance.AddTexture(n, rotationTexture);
+            SavePhoto(fileName, rotationTexture);
+            Singleton<DataLevel>.Instance.CreateDataLevel(fileName, 0, false);
+            Singleton<DataLevel>.Instance.AddCameraWorkLevel(fileName);
+            Singleton<TexturePool>.Instance.AddTexture(fileName, rotationTexture);
             List<Color> colorPal = Singleton<TexturePool>.Instance.CollectTextureColors(rotationTexture);
             List<Color> blackWhites = Singleton<TexturePool>.Instance.CollectBlackAndWhite(colorPal);
-            UIControl.gUIControl.SetCurrentLevelState(Singleton<DataLevel>.Instance.LoadLevel(n));
-            UIControl.gUIControl.ui3DGame.VoxName = n;
+            UIControl.gUIControl.SetCurrentLevelState(Singleton<DataLevel>.Instance.LoadLevel(fileName));
+            UIControl.gUIControl.ui3DGame.VoxName = fileName;
             UIControl.gUIControl.PreStartGame(new Callback(() =>
             {
                 SetSonDialog(UIControl.gUIControl.ui3DGame);
@@ -462,8 +462,8 @@ public class UICamera : UIDialog
     private void SavePhoto(string fileName, Texture2D texture2d)
     {
         string path = Application.persistentDataPath;
-        string p = path + "/" + fileName + ".png";
-        SolviVex.Utils.CreateFile(p, texture2d.EncodeToPNG());
+        string filePath = path + "/" + fileName + ".png";
+        SolviVex.Utils.CreateFile(filePath, texture2d.EncodeToPNG());
         string size = mPixelSize.ToString();
         if (mIsPicked)
         {
