@@ -11,10 +11,10 @@ public class UIEraserButton : MonoBehaviour
         obj.transform.SetParent(parent);
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localScale = Vector3.one;
-        UIEraserButton primary = obj.GetComponent<UIEraserButton>();
-        primary.SetSelected(selected);
-        primary.mOnClickCallback = cb;
-        return primary;
+        UIEraserButton button = obj.GetComponent<UIEraserButton>();
+        button.SetSelected(selected);
+        button.mOnClickCallback = cb;
+        return button;
     }
 
     public void SetSelected(bool selected)
