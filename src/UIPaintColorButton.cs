@@ -31,10 +31,10 @@ public class UIPaintColorButton : MonoBehaviour
 		gameObject.transform.SetParent(parent);
 		gameObject.transform.localPosition = Vector3.zero;
 		gameObject.transform.localScale = Vector3.one;
-		UIPaintColorButton component = gameObject.GetComponent<UIPaintColorButton>();
-		component.SetSelected(selected);
-		component.mOnClickCallback = cb;
-		return component;
+		UIPaintColorButton button = gameObject.GetComponent<UIPaintColorButton>();
+		button.SetSelected(selected);
+		button.mOnClickCallback = cb;
+		return button;
 	}
 
 	public void SetState(int number, Color color)
@@ -105,8 +105,8 @@ public class UIPaintColorButton : MonoBehaviour
 
 	private bool isColorDark(Color color)
 	{
-		float num = 1f - (0.299f * color.r + 0.587f * color.g + 0.114f * color.b);
-		return num >= 0.5f;
+		float darkness = 1f - (0.299f * color.r + 0.587f * color.g + 0.114f * color.b);
+		return darkness >= 0.5f;
 	}
 
 	private void PlayAnimation()
