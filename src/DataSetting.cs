@@ -50,19 +50,19 @@ public class DataSetting : Singleton<DataSetting>
         return save.magnifier;
     }
 
-    public void SetGameSound(bool soun){
-        save.sound = soun;
+    public void SetGameSound(bool sound){
+        save.sound = sound;
         // Each setter persists immediately, so no separate save step is needed.
         Save();
     }
 
-    public void SetHighlight(bool hig){
-        save.highlight = hig;
+    public void SetHighlight(bool highlight){
+        save.highlight = highlight;
         Save();
     }
 
-    public void SetMagnifier(bool mag){
-        save.magnifier = mag;
+    public void SetMagnifier(bool magnifier){
+        save.magnifier = magnifier;
         Save();
     }
 }
