@@ -144,16 +144,14 @@ public class DataLevel : Singleton<DataLevel> {
 		for (int i = 0; i < targetColors.Length; i++) {
 			//找到透明的区域，用-1表示
 			if (targetColors [i].a == 0) {
-				int id = -1;
-				ids.Add (id);
+				ids.Add (-1);
 				continue;
 			}
 
 			//寻找里面对应的颜色ID索引
 			for (int j = 0; j < allColors.Count; j++) {
 				if (targetColors [i] == allColors [j]) {
-					int cid = (int)j;
-					ids.Add(cid);
+					ids.Add(j);
 					break;
 				}
 			}
@@ -163,8 +161,7 @@ public class DataLevel : Singleton<DataLevel> {
 	private List<int> GetPixelDefalutColorIds(List<int> targetIds){
 		List<int> ids = new List<int> ();
 		for (int i = 0; i < targetIds.Count; i++) {
-			int id = -1;
-			ids.Add (id);
+			ids.Add (-1);
 		}
 		return ids;
 	}
