@@ -105,8 +105,8 @@ public class PixelTool : Singleton<PixelTool>
         // ya 0.5 and fy 0.25, so the picture fills the middle half vertically.
         float div = Mathf.Min((float)size / (float)origin.width, (float)size / (float)origin.height);
         int[] refs = new int[size * size];
-        float xa = (float)(origin.width * div) / size;
-        float ya = (float)(origin.height * div) / size;
+        float xa = (origin.width * div) / size;
+        float ya = (origin.height * div) / size;
         float fx = (1.0f - xa) / 2;
         float fy = (1.0f - ya) / 2;
 
@@ -115,8 +115,8 @@ public class PixelTool : Singleton<PixelTool>
             for (int x = 0; x < size; x++)
             {
                 // Samples each cell at its centre.
-                float xt = (float)(x + 0.5f) / size;
-                float yt = (float)(y + 0.5f) / size;
+                float xt = (x + 0.5f) / size;
+                float yt = (y + 0.5f) / size;
                 Color32 srcColor = Color.white;
                 // Cells outside the fitted area become white.
                 if ((xt >= fx && xt <= fx + xa) && (yt >= fy && yt <= fy + ya))
