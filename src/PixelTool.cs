@@ -373,12 +373,11 @@ public class PixelTool : Singleton<PixelTool>
 
     Color32 ChangeToSafeColor(Color32 color, int factor)
     {
-        int result = factor;
         // color.r / factor divides ints first, so each channel snaps down to a multiple of factor:
         // r 200 with factor 51 gives 153.
-        byte r = (byte)(Mathf.Round((float)(color.r / factor)) * result); // red
-        byte g = (byte)(Mathf.Round((float)(color.g / factor)) * result); // green
-        byte b = (byte)(Mathf.Round((float)(color.b / factor)) * result); // blue
+        byte r = (byte)(Mathf.Round((float)(color.r / factor)) * factor); // red
+        byte g = (byte)(Mathf.Round((float)(color.g / factor)) * factor); // green
+        byte b = (byte)(Mathf.Round((float)(color.b / factor)) * factor); // blue
         byte a = color.a; // alpha
         return new Color32(r, g, b, a);
     }
