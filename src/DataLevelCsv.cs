@@ -85,10 +85,10 @@ public class DataLevelCsv : Singleton<DataLevelCsv>
             if (!String.IsNullOrEmpty(s))
             {
                 List<string> data = new List<string>();
-                string[] ss = s.Split(',');
-                foreach (String ob in ss)
+                string[] fields = s.Split(',');
+                foreach (String field in fields)
                 {
-                    data.Add(ob);
+                    data.Add(field);
                 }
                 mLevels[index].Add(data);
             }
