@@ -45,10 +45,10 @@ public class DataManager : Singleton<DataManager>
 
         foreach (List<string> data in datas)
         {
-            DataBackground db = new DataBackground(data);
+            DataBackground bg = new DataBackground(data);
 
             string sql = "INSERT INTO DataBackground (pic_id, background) VALUES (?, ?)";
-            int affected = dbManager.Execute(sql, db.pic_id, db.background);
+            int affected = dbManager.Execute(sql, bg.pic_id, bg.background);
         }
     }
 
@@ -136,10 +136,10 @@ public class DataManager : Singleton<DataManager>
 
         foreach (List<string> data in datas)
         {
-            DataBanner dp = new DataBanner(data);
+            DataBanner banner = new DataBanner(data);
 
             string sql = "INSERT INTO DataBanner (banner_id, banner_type, banner_pic, banner_title, banner_desc, button_tag, button_pic, target_pics, target_date, timestamp) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
-            int affected = dbManager.Execute(sql, dp.banner_id, dp.banner_type, dp.banner_pic, dp.banner_title, dp.banner_desc, dp.button_tag, dp.button_pic, dp.target_pics, dp.target_date, dp.timestamp);
+            int affected = dbManager.Execute(sql, banner.banner_id, banner.banner_type, banner.banner_pic, banner.banner_title, banner.banner_desc, banner.button_tag, banner.button_pic, banner.target_pics, banner.target_date, banner.timestamp);
         }
     }
 
