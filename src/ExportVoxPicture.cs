@@ -46,10 +46,10 @@ public class ExportVoxPicture : MonoBehaviour
 					continue;
 				}
 
-				var temp = file.Replace(filePath, "Model").Replace(".bytes", string.Empty);
-				Debug.Log(" --" + temp);
+				var modelPath = file.Replace(filePath, "Model").Replace(".bytes", string.Empty);
+				Debug.Log(" --" + modelPath);
 
-				yield return StartCoroutine (voxModel.LoadVOXFile (temp));
+				yield return StartCoroutine (voxModel.LoadVOXFile (modelPath));
 
 				AddPlane ();
 				yield return StartCoroutine(CaptureStillImg(Path.GetFileNameWithoutExtension(file)));
