@@ -99,16 +99,16 @@ public class ExportVoxPicture : MonoBehaviour
 		
 		initialDistance = 4 * Mathf.Sqrt(pow_X + pow_Y + pow_Z);
 		
-		var sqrt_Max = Mathf.Max(Mathf.Max(pow_X, pow_Y), pow_Z);
-		var sqrt_OtherMax = Mathf.Max(Mathf.Min(pow_X, pow_Y), Mathf.Min(pow_Y, pow_Z));
-		var sqrt_Min = Mathf.Min(Mathf.Min(pow_X, pow_Y), pow_Z);
+		var pow_Max = Mathf.Max(Mathf.Max(pow_X, pow_Y), pow_Z);
+		var pow_OtherMax = Mathf.Max(Mathf.Min(pow_X, pow_Y), Mathf.Min(pow_Y, pow_Z));
+		var pow_Min = Mathf.Min(Mathf.Min(pow_X, pow_Y), pow_Z);
 		var sqrt_XZ = (int)Mathf.Sqrt(pow_X + pow_Z);
 		
 		Debug.Log(pow_X + "|" + pow_Y + "|" + pow_Z + "|" + sqrt_XZ);
 		
 		if(sizeY > 1.4f * sqrt_XZ)
 		{
-			initialDistance += Mathf.Sqrt(sqrt_Max - 2 * (sqrt_Min - sqrt_OtherMax));
+			initialDistance += Mathf.Sqrt(pow_Max - 2 * (pow_Min - pow_OtherMax));
 		}
 		else
 		{
