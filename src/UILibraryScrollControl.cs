@@ -74,9 +74,9 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 		}
 		if (!this.mScrollRect.horizontal && !this.mScrollRect.vertical && this.currentDragPosition != this.beginDragPosition)
 		{
-			float num = Mathf.Abs(this.currentDragPosition.x - this.beginDragPosition.x);
-			float num2 = Mathf.Abs(this.currentDragPosition.y - this.beginDragPosition.y);
-			if (num <= num2)
+			float dx = Mathf.Abs(this.currentDragPosition.x - this.beginDragPosition.x);
+			float dy = Mathf.Abs(this.currentDragPosition.y - this.beginDragPosition.y);
+			if (dx <= dy)
 			{
 				this.mScrollRect.content = this.verticalScrollAreas[this.currentPagePositionsIndex];
 				this.mScrollRect.vertical = true;
@@ -110,14 +110,14 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 		{
 			int index = 0;
 			float horizontalNormalizedPosition = this.mScrollRect.horizontalNormalizedPosition;
-			float num = horizontalNormalizedPosition - this.pagePositions[this.currentPagePositionsIndex];
-			if (this.CanMove(num))
+			float xPosDiff = horizontalNormalizedPosition - this.pagePositions[this.currentPagePositionsIndex];
+			if (this.CanMove(xPosDiff))
 			{
-				if (num > 0f)
+				if (xPosDiff > 0f)
 				{
 					index = this.currentPagePositionsIndex + 1;
 				}
-				else if (num < 0f)
+				else if (xPosDiff < 0f)
 				{
 					index = this.currentPagePositionsIndex - 1;
 				}
@@ -157,7 +157,7 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 				completed = false;
 				break;
 			}
-			this.mScrollRect.horizontalNormalizedPosition = Mathf.Lerp(this.mScrollRect.horizontalNormalizedPosition, this.pagePositions[index], (float)step * 0.1f);
+			this.mScrollRect.horizontalNormalizedPosition = Mathf.Lerp(this.mScrollRect.horizontalNormalizedPosition, this.pagePositions[index], step * 0.1f);
 			yield return new WaitForEndOfFrame();
 		}
 		if (completed)
@@ -175,7 +175,7 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 	{
 		for (int i = 0; i < this.verticalScrollAreas.Count; i++)
 		{
-			this.verticalScrollAreas[i].anchoredPosition = new Vector2(720f * (float)i, 0f);
+			this.verticalScrollAreas[i].anchoredPosition = new Vector2(720f * i, 0f);
 			if (i < num)
 			{
 				this.verticalScrollAreas[i].gameObject.SetActive(true);
@@ -185,16 +185,16 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 				this.verticalScrollAreas[i].gameObject.SetActive(false);
 			}
 		}
-		this.horizontalScrollArea.sizeDelta = new Vector2(720f * (float)num, this.horizontalScrollArea.sizeDelta.y);
+		this.horizontalScrollArea.sizeDelta = new Vector2(720f * num, this.horizontalScrollArea.sizeDelta.y);
 		this.pagePositions.Clear();
 		for (int j = 0; j < num; j++)
 		{
-			float item = 0f;
+			float pagePosition = 0f;
 			if (num != 1)
 			{
-				item = (float)j / (float)(num - 1);
+				pagePosition = (float)j / (float)(num - 1);
 			}
-			this.pagePositions.Add(item);
+			this.pagePositions.Add(pagePosition);
 		}
 	}
 
@@ -209,7 +209,7 @@ public class UILibraryScrollControl : MonoBehaviour, IEndDragHandler, IBeginDrag
 		{
 			return false;
 		}
-		float num = this.pagePositions[1] - this.pagePositions[0];
-		return Mathf.Abs(xPosDiff) >= num * 0.01f;
+		float oneMove = this.pagePositions[1] - this.pagePositions[0];
+		return Mathf.Abs(xPosDiff) >= oneMove * 0.01f;
 	}
 }
