@@ -33,9 +33,9 @@ public class UIMyWorks : UIDialog
 		{
 			int index = this.mMyWorksData.Count - 1 - i;
 			DataLevelSave dataLevelSave = Singleton<DataLevel>.Instance.LoadLevel(this.mMyWorksData[index]);
-			UIPaintImageItem uIPaintImageItem = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
-			uIPaintImageItem.StartUpdate(0f);
-			this.mPaintImageItems.Add(uIPaintImageItem);
+			UIPaintImageItem item = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
+			item.StartUpdate(0f);
+			this.mPaintImageItems.Add(item);
 		}
 		this.mIsCreating = false;
 	}
@@ -60,8 +60,8 @@ public class UIMyWorks : UIDialog
 		{
 			int index = this.mMyWorksData.Count - 1 - i;
 			DataLevelSave dataLevelSave = Singleton<DataLevel>.Instance.LoadLevel(this.mMyWorksData[index]);
-			UIPaintImageItem uIPaintImageItem = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
-			this.mPaintImageItems.Add(uIPaintImageItem);
+			UIPaintImageItem item = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
+			this.mPaintImageItems.Add(item);
 			if ((i + 1) % 5 == 0)
 			{
 				yield return new WaitForEndOfFrame();
@@ -72,22 +72,22 @@ public class UIMyWorks : UIDialog
 
 	protected override void BeforeShow()
 	{
-		List<string> list = Singleton<DataLevel>.Instance.LoadMyWorkLevels();
-		if (list.Count > this.mMyWorksData.Count)
+		List<string> myWorksData = Singleton<DataLevel>.Instance.LoadMyWorkLevels();
+		if (myWorksData.Count > this.mMyWorksData.Count)
 		{
 			this.mScroll.verticalNormalizedPosition = 1f;
 			this.mIsCreating = true;
-			for (int i = this.mMyWorksData.Count; i < list.Count; i++)
+			for (int i = this.mMyWorksData.Count; i < myWorksData.Count; i++)
 			{
-				DataLevelSave dataLevelSave = Singleton<DataLevel>.Instance.LoadLevel(list[i]);
-				UIPaintImageItem uIPaintImageItem = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
-				uIPaintImageItem.transform.SetAsFirstSibling();
-				this.mPaintImageItems.Add(uIPaintImageItem);
+				DataLevelSave dataLevelSave = Singleton<DataLevel>.Instance.LoadLevel(myWorksData[i]);
+				UIPaintImageItem item = UIPaintImageItem.Create(this.mParent, dataLevelSave.fileName, (int)dataLevelSave.levelType, 0, new Callback(this.ItemClick));
+				item.transform.SetAsFirstSibling();
+				this.mPaintImageItems.Add(item);
 			}
 			this.mIsCreating = false;
 		}
 		this.mMyWorksData.Clear();
-		this.mMyWorksData.AddRange(list);
+		this.mMyWorksData.AddRange(myWorksData);
 	}
 
 	protected override void AfterShow()
