@@ -108,20 +108,20 @@ public class UIScrollRectController : MonoBehaviour, IEndDragHandler, IBeginDrag
 		pages.Add(pageSample);
 		pageSample.anchoredPosition = new Vector2(pageSample.sizeDelta.x*0+eageSpace,0);
 		for(int i=1;i<num;i++){
-			GameObject obj = Instantiate(pageSample.gameObject,pageSample.parent) as GameObject;
-			pages.Add(obj.GetComponent<RectTransform>());
+			GameObject pageObj = Instantiate(pageSample.gameObject,pageSample.parent);
+			pages.Add(pageObj.GetComponent<RectTransform>());
 			pages[i].anchoredPosition = new Vector2((pageSample.sizeDelta.x+pageSpace)*i+eageSpace,0);
 		}
 		horizontalScrollArea.sizeDelta = new Vector2((pageSample.sizeDelta.x+pageSpace)*num+eageSpace*2-pageSpace,horizontalScrollArea.sizeDelta.y);
 		titles.Add(titleSample);
 		for(int i=1;i<num;i++){
-			GameObject obj = Instantiate(titleSample.gameObject,titleSample.transform.parent) as GameObject;
-			titles.Add(obj.GetComponent<Text>());
+			GameObject titleObj = Instantiate(titleSample.gameObject,titleSample.transform.parent);
+			titles.Add(titleObj.GetComponent<Text>());
 		}
 		toggles.Add(toggleSample);
 		for(int i=1;i<num;i++){
-			GameObject obj = GameObject.Instantiate(toggleSample,toggleSample.transform.parent) as GameObject;
-			toggles.Add(obj);
+			GameObject toggleObj = GameObject.Instantiate(toggleSample,toggleSample.transform.parent);
+			toggles.Add(toggleObj);
 		}
 		UpdateTogglesLayout (num);
 		UpdateTitlesAndToggles();
@@ -147,14 +147,14 @@ public class UIScrollRectController : MonoBehaviour, IEndDragHandler, IBeginDrag
 		return AddPage (pageNum);
 	}
 	public RectTransform AddPage( int index){
-		GameObject pageObj = Instantiate(pageSample.gameObject,pageSample.parent) as GameObject;
+		GameObject pageObj = Instantiate(pageSample.gameObject,pageSample.parent);
 		RectTransform pageRectTrans = pageObj.GetComponent<RectTransform>();
 		pages.Insert(index,pageRectTrans);
 
-		GameObject titleObj = Instantiate(titleSample.gameObject,titleSample.transform.parent) as GameObject;
+		GameObject titleObj = Instantiate(titleSample.gameObject,titleSample.transform.parent);
 		titles.Insert(index,titleObj.GetComponent<Text>());
 
-		GameObject toggleObj = GameObject.Instantiate(toggleSample,toggleSample.transform.parent) as GameObject;
+		GameObject toggleObj = GameObject.Instantiate(toggleSample,toggleSample.transform.parent);
 		toggles.Insert(index,toggleObj);
 		for(int i=0;i<pages.Count;i++){
 			pages [i].anchoredPosition = new Vector2 ((pageSample.sizeDelta.x + pageSpace) * i + eageSpace, 0);
