@@ -10,13 +10,13 @@ public class UIDialog : XMGameObject {
     public static T Create<T>(Transform parent, string prefabName = "")
     {
         string theName = !string.IsNullOrEmpty(prefabName) ? prefabName : typeof(T).Name;
-        GameObject goload = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/" + theName));
-        goload.transform.SetParent(parent);
-        goload.transform.localPosition = Vector3.zero;
-        goload.transform.localScale = Vector3.one;
-        goload.GetComponent<RectTransform>().sizeDelta = new Vector2 (0, 0);
+        GameObject go = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/" + theName));
+        go.transform.SetParent(parent);
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localScale = Vector3.one;
+        go.GetComponent<RectTransform>().sizeDelta = new Vector2 (0, 0);
 
-        return goload.GetComponent<T>();
+        return go.GetComponent<T>();
     }
 
     protected UIDialog parentDialog;
@@ -556,12 +556,12 @@ public class UIDialog : XMGameObject {
 
     public virtual int GetAnimationClipsLength(Animation anim)
     {
-        int index = 0;
+        int count = 0;
         foreach (AnimationState item in anim)
         {
-            index++;
+            count++;
         }
-        return index;
+        return count;
     }
 
 }
