@@ -155,34 +155,34 @@ public class UIPaintImageItem : MonoBehaviour
 
         Debug.Log("=============isPainted==============" + dataLevelName);
 
-        string tempFileName = "";
+        string fileName = "";
         string path = "";
         if (isPainted)
         {
-            tempFileName = "U" + dataLevelName;
+            fileName = "U" + dataLevelName;
             path = "/Thumbnail/";
         }
         else
         {
-            tempFileName = "G" + dataLevelName;
+            fileName = "G" + dataLevelName;
             path = "/gray/";
         }
 
-        Debug.Log("=============fileName==============" + tempFileName);
+        Debug.Log("=============fileName==============" + fileName);
 
-        Texture2D texture = Singleton<TexturePool>.Instance.GetTexture(tempFileName);
+        Texture2D texture = Singleton<TexturePool>.Instance.GetTexture(fileName);
         if (texture == null)//无此图片
         {
-            Debug.Log("=============not in texture pool==============" + tempFileName);
+            Debug.Log("=============not in texture pool==============" + fileName);
 
 
-            string filePath = Application.persistentDataPath + path + tempFileName + ".png";
+            string filePath = Application.persistentDataPath + path + fileName + ".png";
             bool isFileExist = false;
             //本地是否有此文件
 
             if (!File.Exists(filePath))
             {
-                filePath = Application.persistentDataPath + path + tempFileName + ".jpg";
+                filePath = Application.persistentDataPath + path + fileName + ".jpg";
                 if (File.Exists(filePath))
                 {
                     isFileExist = true;
@@ -192,11 +192,11 @@ public class UIPaintImageItem : MonoBehaviour
             {
                 isFileExist = true;
             }
-            Debug.Log(string.Format("=============filePath:{0}=============={1}", filePath, tempFileName));
+            Debug.Log(string.Format("=============filePath:{0}=============={1}", filePath, fileName));
 
             if (isFileExist)
             {
-                Debug.Log(string.Format("=============file is exist=============={0}", tempFileName));
+                Debug.Log(string.Format("=============file is exist=============={0}", fileName));
 
                 filePath = "file:///" + filePath;
                 WWW www = new WWW(filePath);
@@ -215,9 +215,9 @@ public class UIPaintImageItem : MonoBehaviour
             }
             if (texture != null)
             {
-                Debug.Log(string.Format("=============add texture into pool=============={0}", tempFileName));
+                Debug.Log(string.Format("=============add texture into pool=============={0}", fileName));
 
-                Singleton<TexturePool>.Instance.AddTexture(tempFileName, texture);
+                Singleton<TexturePool>.Instance.AddTexture(fileName, texture);
             }
         }
 
@@ -266,14 +266,14 @@ public class UIPaintImageItem : MonoBehaviour
     {
         Define.LevelType levelType = (Define.LevelType)mDataLevelType;
 
-        DateTime d1 = new DateTime(1970, 1, 1);
-        TimeSpan t1;
-        DateTime d2 = DateTime.UtcNow;
-        t1 = (d2.Date - d1);
-        TimeSpan t2 = DateTime.UtcNow - d1;
+        DateTime epoch = new DateTime(1970, 1, 1);
+        TimeSpan untilToday;
+        DateTime utcNow = DateTime.UtcNow;
+        untilToday = (utcNow.Date - epoch);
+        TimeSpan untilNow = DateTime.UtcNow - epoch;
 
-        int startToday = (int)t1.TotalSeconds;
-        int now = (int)t2.TotalSeconds;
+        int startToday = (int)untilToday.TotalSeconds;
+        int now = (int)untilNow.TotalSeconds;
 
         bool isMyPaint = Singleton<DataLevel>.Instance.LoadMyWorkLevels().Contains(mDataLevelName);
         mDataLevel = Singleton<DataLevel>.Instance.LoadLevel(mDataLevelName);
