@@ -49,8 +49,7 @@ public class UITipRate : UIFloatDialog
 	{
 		if (ison)
 		{
-			int num = 1;
-			StarMark(num);
+			StarMark(1);
 		}
 	}
 
@@ -58,8 +57,7 @@ public class UITipRate : UIFloatDialog
 	{
 		if (ison)
 		{
-			int num = 2;
-			StarMark(num);
+			StarMark(2);
 		}
 	}
 
@@ -67,8 +65,7 @@ public class UITipRate : UIFloatDialog
 	{
 		if (ison)
 		{
-			int num = 3;
-			StarMark(num);
+			StarMark(3);
 		}
 	}
 
@@ -76,8 +73,7 @@ public class UITipRate : UIFloatDialog
 	{
 		if (ison)
 		{
-			int num = 4;
-			StarMark(num);
+			StarMark(4);
 		}
 	}
 
@@ -85,15 +81,14 @@ public class UITipRate : UIFloatDialog
 	{
 		if (ison)
 		{
-			int num = 5;
-			StarMark(num);
+			StarMark(5);
 		}
 	}
 
-	public void StarMark(int num)
+	public void StarMark(int star)
 	{
-		Debug.Log("Starnum: " + num);
-		Singleton<RateController>.Instance.Rate(num);
+		Debug.Log("Starnum: " + star);
+		Singleton<RateController>.Instance.Rate(star);
 		Singleton<DataUser>.Instance.AddCoins(5);
 		Close(true);
 	}
