@@ -112,16 +112,16 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     void UpdatePages()
     {
         var childCount = rect.content.childCount;
-        int num = 0;
+        int activeCount = 0;
         for (int i = 0; i < childCount; i++)
         {
             if (rect.content.GetChild(i).gameObject.activeSelf)
             {
-                num++;
+                activeCount++;
             }
         }
 
-        childCount = num;
+        childCount = activeCount;
 
         if (pages.Count != childCount)
         {
