@@ -84,16 +84,16 @@ public class UICategoryItem : MonoBehaviour
 
     public int GetIndex()
     {
-        int count = 0;
+        int index = 0;
         for (int i = 0; i < childItems.Count; i++)
         {
             if (childItems[i].categoryName == categoryName)
             {
-                count = i;
+                index = i;
                 break;
             }
         }
-        return count;
+        return index;
     }
 
     public void SetCurrent(bool isCurrent)
