@@ -32,9 +32,9 @@ public class UIGalleryItem : MonoBehaviour
         return item;
     }
 
-    public void SetIcon(Sprite sprit)
+    public void SetIcon(Sprite sprite)
     {
-        mImage.sprite = sprit;
+        mImage.sprite = sprite;
         mImage.SetNativeSize();
     }
 
