@@ -47,14 +47,14 @@ public class UIHome : UIDialog
             mGallerys.Add(galleryItem);
         }
 
-        List<DataCategory> Category = DataManager.Instance.GetCategory();
-        for (int i = 0; i < Category.Count; i++)
+        List<DataCategory> categories = DataManager.Instance.GetCategory();
+        for (int i = 0; i < categories.Count; i++)
         {
-            UIGalleryItem galleryItem = UIGalleryItem.Create(mParent, Category[i].name, GalleryItemClick);
+            UIGalleryItem galleryItem = UIGalleryItem.Create(mParent, categories[i].name, GalleryItemClick);
             galleryItem.SetVerticalScroll(mVerticalScroll);
             for (int j = 0; j < mGalleryIcons.Length; j++)
             {
-                if (mGalleryIcons[j].name.Contains(Category[i].name))
+                if (mGalleryIcons[j].name.Contains(categories[i].name))
                 {
                     galleryItem.SetIcon(mGalleryIcons[j]);
                     break;
