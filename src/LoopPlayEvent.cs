@@ -15,11 +15,11 @@ public class LoopPlayEvent : MonoBehaviour
 
 	void PlayAnima2()
 	{
-		GameObject effect2 = Instantiate(UIBulb);
-		effect2.transform.parent = UILibrary.uiLibrary.transform.parent;
-		effect2.transform.localScale = Vector3.one;
-		effect2.transform.GetChild(0).GetComponent<Animation>().Play();
+		GameObject bulb = Instantiate(UIBulb);
+		bulb.transform.parent = UILibrary.uiLibrary.transform.parent;
+		bulb.transform.localScale = Vector3.one;
+		bulb.transform.GetChild(0).GetComponent<Animation>().Play();
 
-		Destroy(effect2, 1.5f);
+		Destroy(bulb, 1.5f);
 	}
 }
