@@ -143,7 +143,7 @@ public class UIControl : MonoBehaviour
         List<DataPics> pics = Singleton<DataManager>.Instance.GetNewPics();
         for (int i = 0; i < pics.Count; i++)
         {
-            if (pics[i].type == 1)
+            if (pics[i].type == (int)Define.LevelType.video)
             {
                 p = pics[i];
                 break;
