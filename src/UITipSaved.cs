@@ -15,17 +15,17 @@ public class UITipSaved : UIFloatDialog
 	}
 	IEnumerator ShowSaveResult()
 	{
-		AnimationClip mClip;
+		AnimationClip clip;
 		if (isShowSuccess)
 		{
-			mClip = mSaveAnimationClip[0];
+			clip = mSaveAnimationClip[0];
 		}
 		else
 		{
-			mClip = mSaveAnimationClip[1];
+			clip = mSaveAnimationClip[1];
 		}
-		mSaveAnimation.Play(mClip.name);
-		yield return new WaitForSeconds(mClip.length + 0.5f);
+		mSaveAnimation.Play(clip.name);
+		yield return new WaitForSeconds(clip.length + 0.5f);
 		Close(true);
 	}
 }
