@@ -286,7 +286,7 @@ public class UIPaintImageItem : MonoBehaviour
         {
             if (mDataLevel != null)
             {
-                levelType = (Define.LevelType)mDataLevel.levelType;
+                levelType = mDataLevel.levelType;
             }
         }
 
@@ -366,7 +366,7 @@ public class UIPaintImageItem : MonoBehaviour
             Define.LevelType levelType = (Define.LevelType)mDataLevelType;
             if (mDataLevel != null)
             {
-                levelType = (Define.LevelType)mDataLevel.levelType;
+                levelType = mDataLevel.levelType;
             }
 
             if (levelType == Define.LevelType.normal)
