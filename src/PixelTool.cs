@@ -363,7 +363,7 @@ public class PixelTool : Singleton<PixelTool>
                 count = count + 1;
             }
         }
-        Color32 res = new Color32((byte)(r / count), (byte)(g / count), (byte)(b / count), (byte)(255));
+        Color32 res = new Color32((byte)(r / count), (byte)(g / count), (byte)(b / count), 255);
         return res;
     }
     bool isSameColor(Color c1, Color c2)
@@ -375,9 +375,9 @@ public class PixelTool : Singleton<PixelTool>
     {
         // color.r / factor divides ints first, so each channel snaps down to a multiple of factor:
         // r 200 with factor 51 gives 153.
-        byte r = (byte)(Mathf.Round((float)(color.r / factor)) * factor); // red
-        byte g = (byte)(Mathf.Round((float)(color.g / factor)) * factor); // green
-        byte b = (byte)(Mathf.Round((float)(color.b / factor)) * factor); // blue
+        byte r = (byte)(Mathf.Round(color.r / factor) * factor); // red
+        byte g = (byte)(Mathf.Round(color.g / factor) * factor); // green
+        byte b = (byte)(Mathf.Round(color.b / factor) * factor); // blue
         byte a = color.a; // alpha
         return new Color32(r, g, b, a);
     }
