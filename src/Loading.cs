@@ -19,7 +19,6 @@ public class Loading : MonoBehaviour
         file.Dispose();
 
         var streamingPath = getStreamingPath_for_www() + fileName;
-        var persistentPath = getPersistentPath_for_www() + fileName;
 
         if (!Directory.Exists(Application.persistentDataPath + "/" + fileName))
         {
@@ -32,8 +31,9 @@ public class Loading : MonoBehaviour
             WWW www = new WWW(streamingPath + "/" + tempFileName + ".vox");
             yield return www;
 
-            if(!File.Exists(Application.persistentDataPath + "/" + fileName + "/" + tempFileName + ".vox"))
-                File.WriteAllBytes(Application.persistentDataPath + "/" + fileName + "/" + tempFileName + ".vox", www.bytes);
+            var filePath = Application.persistentDataPath + "/" + fileName + "/" + tempFileName + ".vox";
+            if(!File.Exists(filePath))
+                File.WriteAllBytes(filePath, www.bytes);
             www.Dispose();
         }
         
@@ -46,13 +46,5 @@ public class Loading : MonoBehaviour
         string tempStr = "file://";
         tempStr = string.Empty;
         return tempStr + Application.streamingAssetsPath + "/";
-    }
-
-    private string getPersistentPath_for_www()
-    {
-        var tempStr = "file://";
-        tempStr = "file://";
-
-        return tempStr + Application.persistentDataPath + "/";
     }
 }
