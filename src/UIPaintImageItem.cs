@@ -270,7 +270,7 @@ public class UIPaintImageItem : MonoBehaviour
         TimeSpan untilToday;
         DateTime utcNow = DateTime.UtcNow;
         untilToday = (utcNow.Date - epoch);
-        TimeSpan untilNow = DateTime.UtcNow - epoch;
+        TimeSpan untilNow = utcNow - epoch;
 
         int startToday = (int)untilToday.TotalSeconds;
         int now = (int)untilNow.TotalSeconds;
